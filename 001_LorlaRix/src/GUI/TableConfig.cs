@@ -1,0 +1,17 @@
+namespace LorlaRix.GUI
+{
+    public class TableConfig : ControlConfig
+    {
+        public TableConfig()
+            : base()
+        {
+        }
+
+        public override ControlConfig Clone()
+        {
+            TableConfig oTableConfig = new TableConfig();
+
+            return oTableConfig;
+        }
+    }
+}

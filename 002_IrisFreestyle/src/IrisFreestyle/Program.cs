@@ -1,0 +1,17 @@
+namespace IrisFreestyle
+{
+    /// <summary>
+    /// The main class.
+    /// </summary>
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            using (var game = new IrisFreestyle())
+                game.Run();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace Gravity
+{
+    public delegate void MenuItemActivatedHandler(int nIndex, Object oTag);
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace Gravity
+{
+    public delegate void SelectedMenuItemChangedHandler(int nIndex, Object oTag);
+}

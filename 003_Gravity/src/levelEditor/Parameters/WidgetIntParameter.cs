@@ -1,0 +1,95 @@
+#region - Using Directives -
+using System;
+using System.Xml.Serialization;
+
+using LorlaRix;
+using LorlaRix.GUI;
+using LorlaRix.Sprites;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+#endregion
+
+namespace Gravity.Editing.Widgets
+{
+    /// <summary>
+    /// An integer parameter. Has a value and bounds.
+    /// </summary>
+    public class WidgetIntParameter : WidgetParameter
+    {
+        #region - Member Variables -
+        public int m_Value;
+        #endregion
+
+        #region - Member Variables -
+        [XmlIgnore]
+        public int m_Minimum;
+        [XmlIgnore]
+        public int m_Maximum;
+        #endregion
+
+        #region - Properties -
+
+        [XmlIgnore]
+        public int Minimum
+        {
+            get { return m_Minimum; }
+            set { m_Minimum = value; }
+        }
+        [XmlIgnore]
+        public int Maximum
+        {
+            get { return m_Maximum; }
+            set { m_Maximum = value; }
+        }
+        [XmlIgnore]
+        public int Value
+        {
+            get { return m_Value; }
+            set { m_Value = value; }
+        }
+        #endregion
+
+        #region - Public Methods -
+        /// <summary>
+        /// Returns the value in a boxed object.
+        /// <returns>An object that represents the boxed value of this parameter.</returns>
+        /// </summary>
+        public override Object GetValue()
+        {
+            return (Object)m_Value;
+        }
+        /// <summary>
+        /// Sets the value of this parameter.
+        /// </summary>
+        /// <param name="Value">An object that represents the value to set. It should be boxed.</param>
+        public override void SetValue(Object Value)
+        {
+            m_Value = (int)Value;
+        }
+        /// <summary>
+        /// Creates a deep copy of this object.
+        /// </summary>
+        /// <returns>A WidgetParameter deep copy of this object.</returns>
+        public override WidgetParameter Clone()
+        {
+            return new WidgetIntParameter()
+            {
+                m_Name   = this.m_Name,
+                Maximum  = this.Maximum,
+                Minimum  = this.Minimum,
+                Value    = this.Value
+            };
+        }
+        /// <summary>
+        /// Overrides a variable using the specified string value. The string is parsed using built in C# parsing.
+        /// </summary>
+        /// <param name="szValue">The string representation of the value to set this variable to.</param>
+        public override void SetValueFromString(string szValue)
+        {
+            this.Value = Int32.Parse(szValue);
+        }
+        
+        #endregion
+    }
+}
