@@ -897,7 +897,7 @@ namespace LorlaRix
 				break;
 			}
 			// shadow
-			GameCore.mSpriteBatch.DrawString( font, text, position + adjust + new Vector2( 2.0f, 2.0f ), new Color( 0, 0, 0, color.A ),
+			GameCore.mSpriteBatch.DrawString( font, text, position + adjust + new Vector2( 2.0f, 2.0f ), new Color( 0, 0, 0, (int)color.A ),
 				0f, Vector2.Zero, scale, SpriteEffects.None, 0f );
 			GameCore.mSpriteBatch.DrawString( font, text, position + adjust, color, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f );
 		}
@@ -994,7 +994,7 @@ namespace LorlaRix
 			GameCore.mLineManager.Draw( listLines, lineSize, lineColor, null );
 		}
 
-		public static void Draw2dCircleWithQuads( Texture2D texture, Vector2 vecPosition, float fRadius, float fLineSize, Color oLineColor, int nSegments )
+		public static void Draw2dCircleWithQuads( Texture2D texture, Vector2 vecPosition, float fRadius, float fLineSize, Color oLineColor, int nSegments = 16 )
 		{
 			int nCircleSegments = nSegments;
 			float fSegmentRadians = 360.0f / nCircleSegments;
@@ -1018,7 +1018,7 @@ namespace LorlaRix
 		/// <param name="multiplier">Value the color will be multiplied by.</param>
 		/// <param name="applyToAlpha">If true, changes alpha layer.</param>
 		/// <returns>Color with multiplier value applied.</returns>
-		public static Color ApplyMultiplierToColor( Color baseColor, float fMultiplier, bool bApplyToAlpha )
+		public static Color ApplyMultiplierToColor( Color baseColor, float fMultiplier, bool bApplyToAlpha = false )
 		{
 			if ( fMultiplier == 1.0f )
 			{
@@ -1156,134 +1156,109 @@ namespace LorlaRix
 		{
 			SpriteFont font = GameCore.mBasicFont;
 			GraphicsDevice graphicsDevice = GameCore.GraphicsDevice;
-			RenderState renderState = graphicsDevice.RenderState;
-			GameCore.mSpriteBatch.DrawString( font, "AlphaBlendEnable = " + renderState.AlphaBlendEnable.ToString(),
+			BlendState blendState = graphicsDevice.BlendState;
+			DepthStencilState depthStencilState = graphicsDevice.DepthStencilState;
+			RasterizerState rasterizerState = graphicsDevice.RasterizerState;
+			GameCore.mSpriteBatch.DrawString( font, "AlphaBlendOperation = " + blendState.AlphaBlendFunction.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "AlphaBlendOperation = " + renderState.AlphaBlendOperation.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "AlphaDestinationBlend = " + blendState.AlphaDestinationBlend.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "AlphaDestinationBlend = " + renderState.AlphaDestinationBlend.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "AlphaSourceBlend = " + blendState.AlphaSourceBlend.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "AlphaFunction = " + renderState.AlphaFunction.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "BlendFactor = " + blendState.BlendFactor.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "AlphaSourceBlend = " + renderState.AlphaSourceBlend.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "BlendFunction = " + blendState.ColorBlendFunction.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "AlphaTestEnable = " + renderState.AlphaTestEnable.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels = " + blendState.ColorWriteChannels.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "BlendFactor = " + renderState.BlendFactor.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels1 = " + blendState.ColorWriteChannels1.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "BlendFunction = " + renderState.BlendFunction.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels2 = " + blendState.ColorWriteChannels2.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels = " + renderState.ColorWriteChannels.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels3 = " + blendState.ColorWriteChannels3.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels1 = " + renderState.ColorWriteChannels1.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilDepthBufferFail = " + depthStencilState.CounterClockwiseStencilDepthBufferFail.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels2 = " + renderState.ColorWriteChannels2.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilFail = " + depthStencilState.CounterClockwiseStencilFail.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "ColorWriteChannels3 = " + renderState.ColorWriteChannels3.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilFunction = " + depthStencilState.CounterClockwiseStencilFunction.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilDepthBufferFail = " + renderState.CounterClockwiseStencilDepthBufferFail.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilPass = " + depthStencilState.CounterClockwiseStencilPass.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilFail = " + renderState.CounterClockwiseStencilFail.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "CullMode = " + rasterizerState.CullMode.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilFunction = " + renderState.CounterClockwiseStencilFunction.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "DepthBias = " + rasterizerState.DepthBias.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "CounterClockwiseStencilPass = " + renderState.CounterClockwiseStencilPass.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "DepthBufferEnable = " + depthStencilState.DepthBufferEnable.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "CullMode = " + renderState.CullMode.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "DepthBufferFunction = " + depthStencilState.DepthBufferFunction.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "DepthBias = " + renderState.DepthBias.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "DepthBufferWriteEnable = " + depthStencilState.DepthBufferWriteEnable.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "DepthBufferEnable = " + renderState.DepthBufferEnable.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "DestinationBlend = " + blendState.ColorDestinationBlend.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "DepthBufferFunction = " + renderState.DepthBufferFunction.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "FillMode = " + rasterizerState.FillMode.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "DepthBufferWriteEnable = " + renderState.DepthBufferWriteEnable.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "MultiSampleAntiAlias = " + rasterizerState.MultiSampleAntiAlias.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "DestinationBlend = " + renderState.DestinationBlend.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "MultiSampleMask = " + blendState.MultiSampleMask.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "FillMode = " + renderState.FillMode.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "ReferenceStencil = " + depthStencilState.ReferenceStencil.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "MultiSampleAntiAlias = " + renderState.MultiSampleAntiAlias.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "ScissorTestEnable = " + rasterizerState.ScissorTestEnable.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "MultiSampleMask = " + renderState.MultiSampleMask.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "SlopeScaleDepthBias = " + rasterizerState.SlopeScaleDepthBias.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "PointSize = " + renderState.PointSize.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "SourceBlend = " + blendState.ColorSourceBlend.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "PointSizeMax = " + renderState.PointSizeMax.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "StencilDepthBufferFail = " + depthStencilState.StencilDepthBufferFail.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "PointSizeMin = " + renderState.PointSizeMin.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "StencilEnable = " + depthStencilState.StencilEnable.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "PointSpriteEnable = " + renderState.PointSpriteEnable.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "StencilFail = " + depthStencilState.StencilFail.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "ReferenceAlpha = " + renderState.ReferenceAlpha.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "StencilFunction = " + depthStencilState.StencilFunction.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "ReferenceStencil = " + renderState.ReferenceStencil.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "StencilMask = " + depthStencilState.StencilMask.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "ScissorTestEnable = " + renderState.ScissorTestEnable.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "StencilPass = " + depthStencilState.StencilPass.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "SeparateAlphaBlendEnabled = " + renderState.SeparateAlphaBlendEnabled.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "StencilWriteMask = " + depthStencilState.StencilWriteMask.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "SlopeScaleDepthBias = " + renderState.SlopeScaleDepthBias.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "SourceBlend = " + renderState.SourceBlend.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "StencilDepthBufferFail = " + renderState.StencilDepthBufferFail.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "StencilEnable = " + renderState.StencilEnable.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "StencilFail = " + renderState.StencilFail.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "StencilFunction = " + renderState.StencilFunction.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "StencilMask = " + renderState.StencilMask.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "StencilPass = " + renderState.StencilPass.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "StencilWriteMask = " + renderState.StencilWriteMask.ToString(),
-				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
-			fY += fSpacing;
-			GameCore.mSpriteBatch.DrawString( font, "TwoSidedStencilMode = " + renderState.TwoSidedStencilMode.ToString(),
+			GameCore.mSpriteBatch.DrawString( font, "TwoSidedStencilMode = " + depthStencilState.TwoSidedStencilMode.ToString(),
 				new Vector2( fX, fY ), Color.White, 0f, Vector2.Zero, fTextScale, SpriteEffects.None, 0f );
 			fY += fSpacing;
 		}

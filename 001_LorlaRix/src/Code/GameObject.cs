@@ -14,9 +14,9 @@ namespace LorlaRix
 		public static int mVerticiesRendered = 0;
 
 		//fields to be used with the basic lighting effect
-		public BasicDirectionalLight mDirectionalLight1;
-		public BasicDirectionalLight mDirectionalLight2;
-		public BasicDirectionalLight mDirectionalLight3;
+		public DirectionalLight mDirectionalLight1;
+		public DirectionalLight mDirectionalLight2;
+		public DirectionalLight mDirectionalLight3;
 
 		//user-defined object so gameobjects
 		//can keep track of their owners
@@ -121,7 +121,7 @@ namespace LorlaRix
 					foreach (ModelMeshPart oMeshPart in oMesh.MeshParts)
 					{
 						Vector3[] v3Verticies = new Vector3[oMeshPart.NumVertices];
-						oMesh.VertexBuffer.GetData<Vector3>(oMeshPart.StreamOffset + oMeshPart.BaseVertex * oMeshPart.VertexStride, v3Verticies, 0, oMeshPart.NumVertices, oMeshPart.VertexStride);
+						oMeshPart.VertexBuffer.GetData<Vector3>(oMeshPart.VertexOffset * oMeshPart.VertexBuffer.VertexDeclaration.VertexStride, v3Verticies, 0, oMeshPart.NumVertices, oMeshPart.VertexBuffer.VertexDeclaration.VertexStride);
 						for (int i = 0; i < v3Verticies.Length; i++)
 						{
 							if (v3Verticies[i].X < v3Min.X)
@@ -634,7 +634,7 @@ namespace LorlaRix
 					mSpriteTexture,
 					v2SpritePos,
 					m_oSpriteSourceRectangle,
-					mColor == null ? new Color(255,255,255,(byte)((float)255*mAlpha)) : new Color(new Vector4(mColor.Value,mAlpha)),
+					mColor == null ? new Color(255,255,255,(int)((float)255*mAlpha)) : new Color(new Vector4(mColor.Value,mAlpha)),
 					mRotation.Y,
 					m_oSpriteOrigin,
 					mScale,

@@ -568,9 +568,9 @@ namespace LorlaRix.GUI
 
         public override bool ProcessMouse(MouseEvent mouseEvent, MouseButtons mouseButton)
         {
-            if (mouseEvent == Sensor.MouseEvent.MouseDragged || mouseEvent == Sensor.MouseEvent.MouseDown)
+            if (mouseEvent == Sensor.MouseEvent.MouseDragged || mouseEvent == Sensor.MouseEvent.MousePressed)
             {
-                if (mouseButton == MouseButtons.LeftButton && this.IsFocused)
+                if (mouseButton == MouseButtons.LeftMouseButton && this.IsFocused)
                 {
                     if (SensorXNAMouse.MouseXPosition < this.FinalBounds.Left)
                     {
@@ -671,7 +671,7 @@ namespace LorlaRix.GUI
             if (ms_oColorBarEffect != null && this.IsVisible)
             {
                 Rectangle whiteRect = new Rectangle(this.FinalBounds.X + ms_nControlBoundsBuffer - ms_nWhiteBorderWidth, this.FinalBounds.Y + ms_nControlBoundsBuffer - ms_nWhiteBorderWidth, this.FinalBounds.Width - ms_nControlBoundsBuffer * 2 + ms_nWhiteBorderWidth * 2, this.FinalBounds.Height - ms_nControlBoundsBuffer * 2 + ms_nWhiteBorderWidth * 2);
-                GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 GameCore.mSpriteBatch.Draw(DefaultTexture, whiteRect, this.ApplyOpacityToColor(this.BackColor));
                 GameCore.mSpriteBatch.End();
 
@@ -690,14 +690,10 @@ namespace LorlaRix.GUI
                     ms_oColorBarAlphaParam.SetValue(this.Opacity);
                 }
 
-                GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-                ms_oColorBarEffect.Begin();
-                ms_oColorBarEffect.CurrentTechnique.Passes[0].Begin();
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, ms_oColorBarEffect);
                 Rectangle rect = new Rectangle(this.FinalBounds.X + ms_nControlBoundsBuffer, this.FinalBounds.Y + ms_nControlBoundsBuffer, this.FinalBounds.Width - ms_nControlBoundsBuffer * 2, this.FinalBounds.Height - ms_nControlBoundsBuffer * 2);
                 GameCore.mSpriteBatch.Draw(LorlaRix.GUI.Control.DefaultTexture, rect, Color.White);
                 GameCore.mSpriteBatch.End();
-                ms_oColorBarEffect.CurrentTechnique.Passes[0].End();
-                ms_oColorBarEffect.End();
 
                 if (m_eOrientation == ColorSelectorOrientation.Horizontal)
                 {
@@ -706,7 +702,7 @@ namespace LorlaRix.GUI
                     int triangleWidthInnerColor = ms_nControlBoundsBuffer * 2;
                     Rectangle innerRect = new Rectangle(centerX, rect.Top - ms_nWhiteBorderWidth/2, triangleWidth, triangleWidth);
                     Rectangle innerRectInnerColor = new Rectangle(centerX, rect.Top - ms_nWhiteBorderWidth / 2, triangleWidthInnerColor, triangleWidthInnerColor);
-                    GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                    GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     GameCore.mSpriteBatch.Draw(DefaultTexture, new Rectangle(centerX - ms_nWhiteBorderWidth / 2, whiteRect.Top, ms_nWhiteBorderWidth, whiteRect.Height), ApplyOpacityToColor(BackColor));
                     GameCore.mSpriteBatch.Draw(DefaultTexture, innerRect, null, ApplyOpacityToColor(BackColor), (float)(Math.PI / 4), new Vector2((float)LorlaRix.GUI.Control.DefaultTexture.Width / 2.0f, (float)LorlaRix.GUI.Control.DefaultTexture.Height / 2.0f), SpriteEffects.None, 0.0f);
                     GameCore.mSpriteBatch.Draw(DefaultTexture, innerRectInnerColor, null, ApplyOpacityToColor(SelectedColor), (float)(Math.PI / 4), new Vector2((float)LorlaRix.GUI.Control.DefaultTexture.Width / 2.0f, (float)LorlaRix.GUI.Control.DefaultTexture.Height / 2.0f), SpriteEffects.None, 0.0f);

@@ -201,7 +201,7 @@ namespace LorlaRix.GUI
             {
                 List<TableCell> oRow = new List<TableCell>();
 
-                Control oControl;
+                Label oControl;
 
                 for (int i = 0; i < m_oColumns.Count; i++)
                 {
@@ -326,7 +326,7 @@ namespace LorlaRix.GUI
                 sender.ControlAnimator = null;
             }
 
-            if (controlEvent == ControlEvents.Action)
+            if (controlEvent == ControlEvents.Click)
             {
                 int nOldColumnIndex = m_oColumns.IndexOf(oTableColumn);
 
@@ -564,7 +564,7 @@ namespace LorlaRix.GUI
                 int nRelativeRow = nOldRow - m_nVisibleRowStartIndex;
 
                 if (m_nCurrentSelectedRow == -1)
-                    nRelativeRow = m_nVisibleRowStartIndex;
+                    nRelativeRow = 0;
 
                 if (pi.HasValue)
                     SensorXNAGamePad.SetVibration(pi.Value, 0.75f, 0.75f, 0.2f);
@@ -601,7 +601,7 @@ namespace LorlaRix.GUI
                 int nRelativeRow = nOldRow - m_nVisibleRowStartIndex;
 
                 if (m_nCurrentSelectedRow == -1)
-                    nRelativeRow = m_nVisibleRowStartIndex;
+                    nRelativeRow = 0;
 
                 if (p2.HasValue)
                     SensorXNAGamePad.SetVibration(p2.Value, 0.75f, 0.75f, 0.2f);

@@ -83,12 +83,11 @@ namespace LorlaRix.Graphics
             set { m_bPaused = value; }
         }
 
-        private ResolveTexture2D m_oResolveTarget;
+        private Texture2D m_oResolveTarget;
 
         private Texture2D m_oScreenTexture;
 
         RenderTarget2D m_oRenderTarget1;
-        DepthStencilBuffer m_oDepthBuffer1;
 
 
         public void LoadContent()
@@ -98,11 +97,9 @@ namespace LorlaRix.Graphics
             int height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
 
-            m_oResolveTarget = new ResolveTexture2D(GameCore.GraphicsDevice, width, height, 1, format);
+            m_oResolveTarget = new Texture2D(GameCore.GraphicsDevice, width, height, false, format);
 
-            m_oRenderTarget1 = new RenderTarget2D(GameCore.GraphicsDevice, width, height, 1, format, RenderTargetUsage.DiscardContents);
-
-            m_oDepthBuffer1 = new DepthStencilBuffer(GameCore.GraphicsDevice, width, height, pp.AutoDepthStencilFormat);
+            m_oRenderTarget1 = new RenderTarget2D(GameCore.GraphicsDevice, width, height, false, format, pp.DepthStencilFormat, 0, RenderTargetUsage.PreserveContents);
         }
 
 
@@ -114,11 +111,9 @@ namespace LorlaRix.Graphics
             int height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
 
-            m_oResolveTarget = new ResolveTexture2D(GameCore.GraphicsDevice, width, height, 1, format);
+            m_oResolveTarget = new Texture2D(GameCore.GraphicsDevice, width, height, false, format);
 
-            m_oRenderTarget1 = new RenderTarget2D(GameCore.GraphicsDevice, width, height, 1, format, RenderTargetUsage.DiscardContents);
-
-            m_oDepthBuffer1 = new DepthStencilBuffer(GameCore.GraphicsDevice, width, height, pp.AutoDepthStencilFormat);
+            m_oRenderTarget1 = new RenderTarget2D(GameCore.GraphicsDevice, width, height, false, format, pp.DepthStencilFormat, 0, RenderTargetUsage.PreserveContents);
         }
 
 
@@ -149,7 +144,7 @@ namespace LorlaRix.Graphics
                     scroll = Vector2.Zero;
                 }
 
-                GameCore.mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
                 GameCore.mSpriteBatch.Draw(m_oScreenTexture,
                     new Vector2(m_oScreenTexture.Width/2, m_oScreenTexture.Height/2) + scroll,
@@ -184,22 +179,21 @@ namespace LorlaRix.Graphics
             }
             else
             { // Must be rendering to screen - use a resolving texture
-                GameCore.GraphicsDevice.ResolveBackBuffer(m_oResolveTarget);
+                Color[] aoBackBufferData = new Color[m_oResolveTarget.Width * m_oResolveTarget.Height];
+                GameCore.GraphicsDevice.GetBackBufferData(aoBackBufferData);
+                m_oResolveTarget.SetData(aoBackBufferData);
                 currentScreen = m_oResolveTarget; 
             }
 
             //Tell XNA to start rendering to our texure render target instead of the screen
             RenderTargetManager.PushRenderTarget(m_oRenderTarget1);
-            DepthStencilBuffer depthBuffer = GameCore.GraphicsDevice.DepthStencilBuffer;
-            GameCore.GraphicsDevice.DepthStencilBuffer = m_oDepthBuffer1;
             GameCore.mGraphics.GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1.0f, 0);
 
             //Draw the screen texture to the render target
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             GameCore.mSpriteBatch.Draw(currentScreen, new Vector2(0.0f, 0.0f),
                 new Color(255, 255, 255, 255));
             GameCore.mSpriteBatch.End();
-            GameCore.GraphicsDevice.DepthStencilBuffer = depthBuffer;
 
             m_oScreenTexture = RenderTargetManager.PopRenderTarget();// Convert the render target back into a texture
 

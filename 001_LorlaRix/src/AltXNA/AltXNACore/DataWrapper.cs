@@ -92,7 +92,7 @@ namespace LorlaRix
             set { m_oValue = value; }
         }
 
-        private Color m_oValue = Color.TransparentBlack;
+        private Color m_oValue = Color.Transparent;
         public ColorWrapper() { }
         public ColorWrapper(Color oInitialValue) { m_oValue = oInitialValue; }
     }

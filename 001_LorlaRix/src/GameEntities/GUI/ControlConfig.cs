@@ -183,7 +183,7 @@ namespace LorlaRix.GUI
         private string mName = "";
         private bool bAutoCreate = true;
 
-        protected BorderRenderStyle mBorderStyle = BorderRenderStyle.Standard;
+        protected BorderRenderStyle mBorderStyle = BorderRenderStyle.Solid;
 
     }
 }

@@ -252,9 +252,9 @@ namespace LorlaRix.GUI
         }
         public override bool ProcessMouse(MouseEvent mouseEvent, MouseButtons mouseButton)
         {
-            if (mouseEvent == MouseEvent.MouseDragged || mouseEvent == MouseEvent.MouseDown)
+            if (mouseEvent == MouseEvent.MouseDragged || mouseEvent == MouseEvent.MousePressed)
             {
-                if (mouseButton == MouseButtons.LeftButton && this.IsFocused)
+                if (mouseButton == MouseButtons.LeftMouseButton && this.IsFocused)
                 {// the user has clicked somewhere on the tracker
                     if (SensorXNAMouse.MouseXPosition < this.FinalBounds.Left)
                     {

@@ -66,8 +66,8 @@ namespace LorlaRix.GUI
 
         private Color mForeColor = Color.White;
         private Color mForeColorInverted = Color.Black;
-        private Color mBackColor = Color.TransparentBlack;
-        private Color mBackColorInverted = Color.TransparentWhite;
+        private Color mBackColor = Color.Transparent;
+        private Color mBackColorInverted = new Color(255, 255, 255, 0);
         private bool m_bInvertForeColor;
         private bool m_bInvertBackColor;
         private bool m_bInvertBorderColor;
@@ -245,9 +245,9 @@ namespace LorlaRix.GUI
                     return true;
                 }
             }
-            else if (mouseEvent == MouseEvent.MousePressed && mouseButton == MouseButtons.Left && IsMouseOver)
+            else if (mouseEvent == MouseEvent.MousePressed && mouseButton == MouseButtons.LeftMouseButton && IsMouseOver)
                 bIsLeftMouseDownAndOver = true;
-            else if (mouseEvent == MouseEvent.MouseReleased && mouseButton == MouseButtons.Left)
+            else if (mouseEvent == MouseEvent.MouseReleased && mouseButton == MouseButtons.LeftMouseButton)
             {
                 if (bIsLeftMouseDownAndOver && IsMouseOver)
                     Click();

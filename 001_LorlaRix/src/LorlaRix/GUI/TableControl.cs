@@ -185,7 +185,7 @@ namespace LorlaRix.GUI
 		/// or OddControlsBackColor color, but will be overriden by the color of any cell
 		/// that's explicity got its color set via a table method.
 		/// </summary>
-		private Color m_oDefaultControlBackColor = Color.TransparentBlack;
+		private Color m_oDefaultControlBackColor = Color.Transparent;
 
 		/// <summary>
 		/// A custom item back color for the "even" or "odd" columns.
@@ -234,7 +234,7 @@ namespace LorlaRix.GUI
 				TableCell oTableCell = m_oCells[ms_nCurrentSortColumn];
 				Label oLabel = oTableCell.Control as Label;
 
-				return oLabel.Text.CompareTo(oOtherLabel.Text) * (ms_eSortDirection == SortDirection.Forward ? 1 : -1);
+				return oLabel.Text.CompareTo(oOtherLabel.Text) * (ms_eSortDirection == SortDirection.Ascending ? 1 : -1);
 			}
 
 			return 0;

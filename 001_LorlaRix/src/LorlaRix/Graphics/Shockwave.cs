@@ -293,7 +293,7 @@ namespace LorlaRix.Graphics
                 oShockwavePostProcess.WaveColor = WaveColor;
 
 
-                oShockwavePostProcess.ApplyPostProcessToCurrentRenderTarget(SpriteBlendMode.AlphaBlend);
+                oShockwavePostProcess.ApplyPostProcessToCurrentRenderTarget(BlendState.NonPremultiplied);
             }
         }
     }

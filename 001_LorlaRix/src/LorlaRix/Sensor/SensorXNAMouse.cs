@@ -401,6 +401,16 @@ namespace LorlaRix.Sensor
         /// </summary>
         public static void Update(int xOffset, int yOffset, float elapsedSeconds)
         {
+            MouseState oMouseState = Mouse.GetState();
+            int nPreviousMouseX = mMouseX;
+            int nPreviousMouseY = mMouseY;
+
+            for (int i = 0; i < 3; ++i)
+            {
+                mTimeSinceLastMouseDown[i] += elapsedSeconds;
+                mTimeSinceLastMouseClick[i] += elapsedSeconds;
+            }
+
             if (UseGamePadCursor &&
                 !LockMousePosition)
             {
@@ -419,6 +429,96 @@ namespace LorlaRix.Sensor
                 {
                     mCursorWorldPosition = GameCore.mCamera.ScreenToWorldLocation(new Vector3(mMouseX,mMouseY,0));
                 }
+            }
+            else if (!UseGamePadCursor)
+            {
+                mLastMouseX = mMouseX;
+                mLastMouseY = mMouseY;
+                if (!LockMousePosition)
+                {
+                    mMouseX = oMouseState.X + xOffset;
+                    mMouseY = oMouseState.Y + yOffset;
+                }
+
+                mLastCursorWorldPosition = mCursorWorldPosition;
+                if (GameCore.mCamera != null)
+                {
+                    mCursorWorldPosition = GameCore.mCamera.ScreenToWorldLocation(new Vector3(mMouseX, mMouseY, 0));
+                }
+            }
+
+            // The button held while moving makes a drag (left, then middle, then right)
+            MouseButtons eHeldButton = bIsLeftMouseButtonDown ? MouseButtons.LeftMouseButton :
+                (bIsMiddleMouseButtonDown ? MouseButtons.MiddleMouseButton :
+                (bIsRightMouseButtonDown ? MouseButtons.RightMouseButton : MouseButtons.NoMouseButton));
+
+            bool bWasInVisibleArea = IsPointInVisibleArea(nPreviousMouseX, nPreviousMouseY);
+            bool bIsInVisibleArea = IsPointInVisibleArea(mMouseX, mMouseY);
+            if (!bWasInVisibleArea && bIsInVisibleArea)
+            {
+                MouseEntered(eHeldButton);
+            }
+
+            if (mMouseX != nPreviousMouseX || mMouseY != nPreviousMouseY)
+            {
+                if (eHeldButton == MouseButtons.NoMouseButton)
+                {
+                    MouseMoved(eHeldButton);
+                }
+                else
+                {
+                    MouseDragged(eHeldButton);
+                }
+            }
+
+            if (bWasInVisibleArea && !bIsInVisibleArea)
+            {
+                MouseExited(eHeldButton);
+            }
+
+            // Index 0, 1, 2 = left, middle, right = MouseButtons 1, 2, 3
+            for (int i = 0; i < 3; ++i)
+            {
+                MouseButtons eButton = (MouseButtons)(i + 1);
+                ButtonState eState = i == 0 ? oMouseState.LeftButton : (i == 1 ? oMouseState.MiddleButton : oMouseState.RightButton);
+                bool bWasDown = i == 0 ? bIsLeftMouseButtonDown : (i == 1 ? bIsMiddleMouseButtonDown : bIsRightMouseButtonDown);
+
+                if (eState == ButtonState.Pressed && !bWasDown)
+                {
+                    mTimeSinceLastMouseDown[i] = 0;
+                    MousePressed(eButton);
+                }
+                else if (eState == ButtonState.Released && bWasDown)
+                {
+                    MouseReleased(eButton);
+
+                    if (mTimeSinceLastMouseDown[i] <= MouseClickTime)
+                    {
+                        MouseClicked(eButton);
+
+                        if (mTimeSinceLastMouseClick[i] <= MouseDoubleClickTime)
+                        {
+                            mTimeSinceLastMouseClick[i] = 1000;
+                            MouseDoubleClicked(eButton);
+                        }
+                        else
+                        {
+                            mTimeSinceLastMouseClick[i] = 0;
+                        }
+                    }
+                }
+                else if (eState == ButtonState.Pressed && mTimeSinceLastMouseDown[i] >= MouseHoldTime)
+                {
+                    MouseHeld(eButton);
+                }
+            }
+
+            mLastScrollWheelValue = mScrollWheelValue;
+            mScrollWheelValue = oMouseState.ScrollWheelValue;
+            mScrollWheelDiff = mScrollWheelValue - mLastScrollWheelValue;
+            if (mScrollWheelDiff != 0)
+            {
+                MouseScrolled();
             }
         }
 

@@ -9,49 +9,34 @@ using LorlaRix;
 
 namespace LorlaRix.Graphics
 {
-    public abstract class AlteredPostProcessEffect
+    public abstract class AlteredPostProcessEffect : AlteredEffect
     {
-        protected abstract void LoadEffect();
+        private BlendState mBlendMode = BlendState.Opaque;
 
-        private SpriteBlendMode mBlendMode;
-
-        public Effect Effect 
-        { 
-            get { return mEffect; } 
-        }
-        
         ///// View Properties /////
-        public SpriteBlendMode BlendMode
+        public BlendState BlendMode
         {
             get { return mBlendMode; }
             set { mBlendMode = value; }
         }
 
         ///// Public Methods /////
-        public void Initialize()
+        public override void Initialize()
         {
             // Load effect and initialize effect parameter references
-            LoadEffect();
-            InitializeParameters();
+            base.Initialize();
 
-            // Create back buffer texture used when applying post process to back buffer
+            // Create back buffer texture used when applying post process to back buffer (the frame is drawn at the fixed drawing size)
             PresentationParameters pp = GameCore.GraphicsDevice.PresentationParameters;
 
-            mBackBufferTexture = new ResolveTexture2D(GameCore.mGraphics.GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, 1, SurfaceFormat.Color);
+            mBackBufferTexture = new RenderTarget2D(GameCore.mGraphics.GraphicsDevice, GameCore.mFixedDrawingWidth, GameCore.mFixedDrawingHeight, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
 
             // Create render target used when applying post processes to render targets
             int width = pp.BackBufferWidth;
             int height = pp.BackBufferHeight;
             SurfaceFormat format = pp.BackBufferFormat;
 
-            m_oRenderTarget1 = new RenderTarget2D(GameCore.GraphicsDevice, width, height, 1, format);
-
-            m_oDepthBuffer1 = new DepthStencilBuffer(GameCore.GraphicsDevice, width, height, pp.AutoDepthStencilFormat);
-        }
-
-        protected virtual void InitializeParameters()
-        {
-
+            m_oRenderTarget1 = new RenderTarget2D(GameCore.GraphicsDevice, width, height, false, format, pp.DepthStencilFormat, 0, RenderTargetUsage.PreserveContents);
         }
 
         public virtual void Update(GameTime gameTime)
@@ -66,38 +51,35 @@ namespace LorlaRix.Graphics
 
         public void ApplyPostProcessToBackBuffer()
         {
-            GameCore.mGraphics.GraphicsDevice.ResolveBackBuffer(mBackBufferTexture);
-            if(mBlendMode == SpriteBlendMode.Additive || mBlendMode == SpriteBlendMode.AlphaBlend)
+            // The frame is drawn into the current render target: copy it into the back buffer texture
+            RenderTarget2D oFrameTarget = RenderTargetManager.mRenderTargetStack.Peek();
+            RenderTargetManager.PushRenderTarget(mBackBufferTexture);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
+            GameCore.mSpriteBatch.Draw(oFrameTarget, new Rectangle(0, 0, mBackBufferTexture.Width, mBackBufferTexture.Height), Color.White);
+            GameCore.mSpriteBatch.End();
+            RenderTargetManager.PopRenderTarget();
+            if(mBlendMode == BlendState.Additive || mBlendMode == BlendState.NonPremultiplied)
             {
-                GameCore.mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
                 GameCore.mSpriteBatch.Draw(mBackBufferTexture, Vector2.Zero, Color.White);
                 GameCore.mSpriteBatch.End();
             }
-            GameCore.mSpriteBatch.Begin(mBlendMode, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Immediate, mBlendMode);
 
             ///// Render post process /////
-            // Begin effect
-            mEffect.Begin();
-
             for (int pass = 0; pass < mEffect.CurrentTechnique.Passes.Count; pass++)
             {
-                // Begin Pass
-                mEffect.CurrentTechnique.Passes[pass].Begin();
+                // Apply Pass
+                mEffect.CurrentTechnique.Passes[pass].Apply();
 
                 // Draw texture
                 GameCore.mSpriteBatch.Draw(mBackBufferTexture, Vector2.Zero, Color.White);
-
-                // End Pass
-                mEffect.CurrentTechnique.Passes[pass].End();
             }
 
             GameCore.mSpriteBatch.End();
-             
-            // End effect
-            mEffect.End();
         }
 
-        public bool ApplyPostProcessToCurrentRenderTarget(RenderTarget2D renderTarget, SpriteBlendMode eBlendMode)
+        public bool ApplyPostProcessToCurrentRenderTarget(RenderTarget2D renderTarget, BlendState eBlendMode)
         {
             // Get current render target
             if(RenderTargetManager.mRenderTargetStack.Count == 0)
@@ -112,27 +94,18 @@ namespace LorlaRix.Graphics
             RenderTargetManager.PushRenderTarget(renderTarget);
 
             // Apply current post processing
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-
-            // Begin effect
-            mEffect.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
 
             for (int pass = 0; pass < mEffect.CurrentTechnique.Passes.Count; pass++)
             {
-                // Begin Pass
-                mEffect.CurrentTechnique.Passes[pass].Begin();
+                // Apply Pass
+                mEffect.CurrentTechnique.Passes[pass].Apply();
 
                 // Draw texture
                 GameCore.mSpriteBatch.Draw(oCurrentTexture, new Rectangle(0, 0, renderTarget.Width, renderTarget.Height), Color.White);
-
-                // End Pass
-                mEffect.CurrentTechnique.Passes[pass].End();
             }
 
             GameCore.mSpriteBatch.End();
-
-            // End effect
-            mEffect.End();
 
             // Get texture from second render target
             Texture2D oMainTexture = RenderTargetManager.PopRenderTarget();
@@ -140,7 +113,7 @@ namespace LorlaRix.Graphics
             RenderTargetManager.PushRenderTarget(oCurrentTarget);
 
             // Draw processed texture to first render target
-            GameCore.mSpriteBatch.Begin(eBlendMode, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, eBlendMode);
             GameCore.mSpriteBatch.Draw(oMainTexture, 
                                        new Rectangle(0, 0, oCurrentTarget.Width, oCurrentTarget.Height), 
                                        Color.White);
@@ -149,7 +122,7 @@ namespace LorlaRix.Graphics
             return true;
         }
 
-        public bool ApplyPostProcessToCurrentRenderTarget(SpriteBlendMode eBlendMode, Color blendColor)
+        public bool ApplyPostProcessToCurrentRenderTarget(BlendState eBlendMode, Color blendColor)
         {
             // Get current render target
             if (RenderTargetManager.mRenderTargetStack.Count == 0)
@@ -163,34 +136,19 @@ namespace LorlaRix.Graphics
             Texture2D oCurrentTexture = RenderTargetManager.PopRenderTarget();
             RenderTargetManager.PushRenderTarget(m_oRenderTarget1);
 
-            DepthStencilBuffer oTempDepthBuffer = GameCore.GraphicsDevice.DepthStencilBuffer;
-
-            GameCore.GraphicsDevice.DepthStencilBuffer = m_oDepthBuffer1;
-
             // Apply current post processing
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-
-            // Begin effect
-            mEffect.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
 
             for (int pass = 0; pass < mEffect.CurrentTechnique.Passes.Count; pass++)
             {
-                // Begin Pass
-                mEffect.CurrentTechnique.Passes[pass].Begin();
+                // Apply Pass
+                mEffect.CurrentTechnique.Passes[pass].Apply();
 
                 // Draw texture
                 GameCore.mSpriteBatch.Draw(oCurrentTexture, new Rectangle(0, 0, m_oRenderTarget1.Width, m_oRenderTarget1.Height), blendColor);
-
-                // End Pass
-                mEffect.CurrentTechnique.Passes[pass].End();
             }
 
             GameCore.mSpriteBatch.End();
-
-            // End effect
-            mEffect.End();
-
-            GameCore.GraphicsDevice.DepthStencilBuffer = oTempDepthBuffer;
 
             // Get texture from second render target
             Texture2D oMainTexture = RenderTargetManager.PopRenderTarget();
@@ -198,7 +156,7 @@ namespace LorlaRix.Graphics
             RenderTargetManager.PushRenderTarget(oCurrentTarget);
 
             // Draw processed texture to first render target
-            GameCore.mSpriteBatch.Begin(eBlendMode, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, eBlendMode);
             GameCore.mSpriteBatch.Draw(oMainTexture,
                                        new Rectangle(0, 0, oCurrentTarget.Width, oCurrentTarget.Height),
                                        Color.White);
@@ -207,92 +165,72 @@ namespace LorlaRix.Graphics
             return true;
         }
 
-        public bool ApplyPostProcessToCurrentRenderTarget(SpriteBlendMode eBlendMode)
+        public bool ApplyPostProcessToCurrentRenderTarget(BlendState eBlendMode)
         {
             return ApplyPostProcessToCurrentRenderTarget(eBlendMode, Color.White);
         }
 
-        public Texture2D ApplyPostProcessToTexture(Texture2D texture, RenderTarget2D renderTarget, SpriteBlendMode eBlendMode, bool bClear)
+        public Texture2D ApplyPostProcessToTexture(Texture2D texture, RenderTarget2D renderTarget, BlendState eBlendMode, bool bClear)
         {
             RenderTargetManager.PushRenderTarget(renderTarget);
             if(bClear)
             {
-                GameCore.GraphicsDevice.Clear(ClearOptions.Target, Color.TransparentBlack, 1.0f, 0);
-                GameCore.GraphicsDevice.Clear(ClearOptions.DepthBuffer, Color.TransparentBlack, 1.0f, 0);
+                GameCore.GraphicsDevice.Clear(ClearOptions.Target, Color.Transparent, 1.0f, 0);
+                GameCore.GraphicsDevice.Clear(ClearOptions.DepthBuffer, Color.Transparent, 1.0f, 0);
             }
 
-            GameCore.mSpriteBatch.Begin(eBlendMode, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-
-            mEffect.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Immediate, eBlendMode);
 
             for (int pass = 0; pass < mEffect.CurrentTechnique.Passes.Count; pass++)
             {
-                // Begin Pass
-                mEffect.CurrentTechnique.Passes[pass].Begin();
+                // Apply Pass
+                mEffect.CurrentTechnique.Passes[pass].Apply();
 
                 // Draw texture
                 GameCore.mSpriteBatch.Draw(texture, Vector2.Zero, Color.White);
-
-                // End Pass
-                mEffect.CurrentTechnique.Passes[pass].End();
             }
 
             GameCore.mSpriteBatch.End();
-            mEffect.End();
 
             // Return texture of render target
             return RenderTargetManager.PopRenderTarget();
         }
 
-        public void RenderTextureToScreen(Texture2D texture, Vector2 position, Color color, SpriteBlendMode blendMode)
+        public void RenderTextureToScreen(Texture2D texture, Vector2 position, Color color, BlendState blendMode)
         {
-            GameCore.mSpriteBatch.Begin(blendMode, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-
-            mEffect.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Immediate, blendMode);
 
             for (int pass = 0; pass < mEffect.CurrentTechnique.Passes.Count; pass++)
             {
-                // Begin Pass
-                mEffect.CurrentTechnique.Passes[pass].Begin();
+                // Apply Pass
+                mEffect.CurrentTechnique.Passes[pass].Apply();
 
                 // Draw texture
                 GameCore.mSpriteBatch.Draw(texture, position, Color.White);
-
-                // End Pass
-                mEffect.CurrentTechnique.Passes[pass].End();
             }
 
             GameCore.mSpriteBatch.End();
-            mEffect.End();
         }
 
-        public void RenderTextureToScreen(Texture2D texture, Rectangle region, Color color, SpriteBlendMode blendMode)
+        public void RenderTextureToScreen(Texture2D texture, Rectangle region, Color color, BlendState blendMode)
         {
-            GameCore.mSpriteBatch.Begin(blendMode, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-
-            mEffect.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Immediate, blendMode);
 
             for (int pass = 0; pass < mEffect.CurrentTechnique.Passes.Count; pass++)
             {
-                // Begin Pass
-                mEffect.CurrentTechnique.Passes[pass].Begin();
+                // Apply Pass
+                mEffect.CurrentTechnique.Passes[pass].Apply();
 
                 // Draw texture
                 GameCore.mSpriteBatch.Draw(texture, region, Color.White);
-
-                // End Pass
-                mEffect.CurrentTechnique.Passes[pass].End();
             }
 
             GameCore.mSpriteBatch.End();
-            mEffect.End();
         }
 
         ///// Protected Variables /////
-        protected Effect mEffect;
-        protected ResolveTexture2D mBackBufferTexture;
+        protected RenderTarget2D mBackBufferTexture;
 
         RenderTarget2D m_oRenderTarget1;
-        DepthStencilBuffer m_oDepthBuffer1;
     }
 }

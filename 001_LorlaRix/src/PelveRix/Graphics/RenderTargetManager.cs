@@ -14,7 +14,7 @@ namespace LorlaRix.Graphics
         public static void PushRenderTarget(RenderTarget2D renderTarget)
         {
             mRenderTargetStack.Push(renderTarget);
-            GameCore.mGraphics.GraphicsDevice.SetRenderTarget(0, renderTarget);
+            GameCore.mGraphics.GraphicsDevice.SetRenderTarget(renderTarget);
         }
 
         public static Texture2D PopRenderTarget()
@@ -24,13 +24,13 @@ namespace LorlaRix.Graphics
                 RenderTarget2D renderTarget = mRenderTargetStack.Pop();
                 if (mRenderTargetStack.Count > 0)
                 {
-                    GameCore.mGraphics.GraphicsDevice.SetRenderTarget(0, mRenderTargetStack.Peek());
+                    GameCore.mGraphics.GraphicsDevice.SetRenderTarget(mRenderTargetStack.Peek());
                 }
                 else
                 {
-                    GameCore.mGraphics.GraphicsDevice.SetRenderTarget(0, null);
+                    GameCore.mGraphics.GraphicsDevice.SetRenderTarget(null);
                 }
-                return renderTarget.GetTexture();
+                return renderTarget;
             }
             else
             {

@@ -33,11 +33,11 @@ namespace LorlaRix.Graphics
             {
                 m_fWaveDist = value;
 
-                m_oStartDistParam.SetValue(m_fWaveDist - m_fWaveHalfWidth);
-                m_oLowerMiddleDistParam.SetValue(m_fWaveDist - m_fWaveHalfWidth * 0.5f);
-                m_oWaveDistParam.SetValue(m_fWaveDist);
-                m_oUpperMiddleDistParam.SetValue(m_fWaveDist + m_fWaveHalfWidth * 0.5f);
-                m_oEndDistParam.SetValue(m_fWaveDist + m_fWaveHalfWidth);
+                m_oStartDistParam?.SetValue(m_fWaveDist - m_fWaveHalfWidth);
+                m_oLowerMiddleDistParam?.SetValue(m_fWaveDist - m_fWaveHalfWidth * 0.5f);
+                m_oWaveDistParam?.SetValue(m_fWaveDist);
+                m_oUpperMiddleDistParam?.SetValue(m_fWaveDist + m_fWaveHalfWidth * 0.5f);
+                m_oEndDistParam?.SetValue(m_fWaveDist + m_fWaveHalfWidth);
             }
         }
 
@@ -76,7 +76,7 @@ namespace LorlaRix.Graphics
             {
                 m_oWaveOrigin = value;
 
-                m_oWavePixelOriginParam.SetValue(m_oWaveOrigin);
+                m_oWavePixelOriginParam?.SetValue(m_oWaveOrigin);
             }
         }
 
@@ -88,8 +88,8 @@ namespace LorlaRix.Graphics
                 m_oScreenSize = value;
                 m_fMaxDist = m_oScreenSize.Length();
 
-                m_oScreenSizeParam.SetValue(m_oScreenSize);
-                m_oTexelSizeParam.SetValue(new Vector2(1.0f / m_oScreenSize.X, 1.0f / m_oScreenSize.Y));
+                m_oScreenSizeParam?.SetValue(m_oScreenSize);
+                m_oTexelSizeParam?.SetValue(new Vector2(1.0f / m_oScreenSize.X, 1.0f / m_oScreenSize.Y));
             }
         }
 
@@ -104,7 +104,7 @@ namespace LorlaRix.Graphics
             set
             {
                 m_fDistortionPower = value;
-                m_oDistortionPowerParam.SetValue(m_fDistortionPower);
+                m_oDistortionPowerParam?.SetValue(m_fDistortionPower);
             }
         }
 
@@ -125,7 +125,7 @@ namespace LorlaRix.Graphics
                         {
                             mEffect.CurrentTechnique = mEffect.Techniques["ShockwaveColored"];
                         }
-                        m_oWaveColorParam.SetValue(value.ToVector4());
+                        m_oWaveColorParam?.SetValue(value.ToVector4());
                     }
                 }
                 m_oWaveColor = value;

@@ -142,7 +142,7 @@ namespace LorlaRix.GUI
 
             for (int i = 0; i < mControls.Count; i++)
             {
-                if (mControls[i].DefferedMode != DefferedMode.NotDefferred)
+                if (mControls[i].DefferedMode != DefferedMode.NormalRenderOnly)
                 {
                     mControls[i].DrawDeferred();
                 }
@@ -380,9 +380,9 @@ namespace LorlaRix.GUI
 
         public virtual bool FocusUpControl()
         {
-            if (mFocusedControl.AdjacentControls[MenuEventType.GoUp] != null)
+            if (mFocusedControl.AdjacentControls[(int)Orientation.Up] != null)
             {
-                return FocusControl(mFocusedControl.AdjacentControls[MenuEventType.GoUp]);
+                return FocusControl(mFocusedControl.AdjacentControls[(int)Orientation.Up]);
             }
 
             return false;
@@ -390,9 +390,9 @@ namespace LorlaRix.GUI
 
         public virtual bool FocusDownControl()
         {
-            if (mFocusedControl.AdjacentControls[MenuEventType.GoDown] != null)
+            if (mFocusedControl.AdjacentControls[(int)Orientation.Down] != null)
             {
-                return FocusControl(mFocusedControl.AdjacentControls[MenuEventType.GoDown]);
+                return FocusControl(mFocusedControl.AdjacentControls[(int)Orientation.Down]);
             }
 
             return false;
@@ -400,9 +400,9 @@ namespace LorlaRix.GUI
 
         public virtual bool FocusLeftControl()
         {
-            if (mFocusedControl.AdjacentControls[MenuEventType.GoLeft] != null)
+            if (mFocusedControl.AdjacentControls[(int)Orientation.Left] != null)
             {
-                return FocusControl(mFocusedControl.AdjacentControls[MenuEventType.GoLeft]);
+                return FocusControl(mFocusedControl.AdjacentControls[(int)Orientation.Left]);
             }
 
             return false;
@@ -410,9 +410,9 @@ namespace LorlaRix.GUI
 
         public virtual bool FocusRightControl()
         {
-            if (mFocusedControl.AdjacentControls[MenuEventType.GoRight] != null)
+            if (mFocusedControl.AdjacentControls[(int)Orientation.Right] != null)
             {
-                return FocusControl(mFocusedControl.AdjacentControls[MenuEventType.GoRight]);
+                return FocusControl(mFocusedControl.AdjacentControls[(int)Orientation.Right]);
             }
 
             return false;
@@ -489,7 +489,7 @@ namespace LorlaRix.GUI
                 }
             }
 
-            mTimeSinceLastMoveInput += (float)gameTime.ElapsedRealTime.TotalSeconds;
+            mTimeSinceLastMoveInput += (float)gameTime.ElapsedGameTime.TotalSeconds;
         }
 
         public override bool UpdateInput()

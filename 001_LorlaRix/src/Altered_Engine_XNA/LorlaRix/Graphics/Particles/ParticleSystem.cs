@@ -396,7 +396,7 @@ namespace LorlaRix.Graphics
 
         public void Draw(GameTime gameTime)
         {
-            GameCore.mSpriteBatch.Begin(mSpriteBlendMode, SpriteSortMode.Deferred, SaveStateMode.None);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, mSpriteBlendMode == SpriteBlendMode.Additive ? BlendState.Additive : mSpriteBlendMode == SpriteBlendMode.AlphaBlend ? BlendState.NonPremultiplied : BlendState.Opaque);
             for (int i = m_nLowestIndexActive; i <= m_nHighestIndexActive; i++)
             {
                 Particle p = mParticles[i];
