@@ -34,7 +34,7 @@ namespace Gravity
             : base(0, 0, 1, 1, game, null)
         {
             mBounds = new Rectangle(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight);
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         public override void Activate()
@@ -175,7 +175,7 @@ namespace Gravity
             m_oMainFrame.BackColor = new Color(0, 0, 0, 200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Cosmic;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             for (int i = 0; i < 10; ++i)
             {
@@ -239,7 +239,7 @@ namespace Gravity
         public override void Render()
         {
 
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();
 

@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Media;
 using LorlaRix;
 using LorlaRix.GUI;
 using LorlaRix.Graphics;
-using LorlaRix.Database;
-using LorlaRix.Networking;
 using LorlaRix.Sensor;
 
 namespace Gravity
@@ -47,7 +45,7 @@ namespace Gravity
 			mBounds.Width = mc_nWidth;
 			mBounds.Height = mc_nHeight;
 
-			mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+			mScreenBlendMode = BlendState.NonPremultiplied;
 		}
 
 		public override void Activate()
@@ -85,7 +83,7 @@ namespace Gravity
 			m_oMainFrame.BackColor = new Color( 0, 0, 0, 200 );
 			m_oMainFrame.DrawBorder = true;
 			m_oMainFrame.BorderSize = 10;
-			m_oMainFrame.BorderStyle = BorderRenderStyle.Round;
+			m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
 			m_oLblBack = m_oMainFrame.AutoCreateDictionary[ "BackLabel" ] as Label;
 			m_oLblNext = m_oMainFrame.AutoCreateDictionary[ "NextLabel" ] as Label;
@@ -125,7 +123,7 @@ namespace Gravity
 
 		public override void BeginRender()
 		{
-			if ( ScreenState == ScreenState.FullyOpened && m_oMainFrame.Opacity == 1 )
+			if ( ScreenState == ScreenState.Open && m_oMainFrame.Opacity == 1 )
 				return;
 
 			m_oMainFrame.Opacity = mPercentOpened;
@@ -143,7 +141,7 @@ namespace Gravity
 
 		public override void Render()
 		{
-			GameCore.mSpriteBatch.Begin( SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState );
+			GameCore.mSpriteBatch.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
 
 			m_oMainFrame.Draw();
 
@@ -163,7 +161,7 @@ namespace Gravity
 
 		public override GameStateSwitch Update( GameTime gameTime )
 		{
-			if ( ScreenState == ScreenState.FullyOpened )
+			if ( ScreenState == ScreenState.Open )
 			{
 				m_oMainFrame.Update( gameTime );
 				m_oMainFrame.UpdateInput();

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Storage;
 using LorlaRix;
 using LorlaRix.Sensor;
 using LorlaRix.GUI;
-using LorlaRix.Utilities;
 
 namespace Gravity
 {
@@ -43,7 +42,7 @@ namespace Gravity
         public LoadingMediaScreen(Game game)
            :base(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight, game, null)
         {
-            this.mScreenBlendMode = SpriteBlendMode.AlphaBlend; ;
+            this.mScreenBlendMode = BlendState.NonPremultiplied; ;
         }
 
         public override void Activate()
@@ -70,7 +69,7 @@ namespace Gravity
             
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Circle;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_oLblTitle = m_oMainFrame.AutoCreateDictionary["Title"] as Label;
             m_oLblStatus = m_oMainFrame.AutoCreateDictionary["Status"] as Label;
@@ -93,7 +92,7 @@ namespace Gravity
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             m_oMainFrame.Draw();
             GameCore.mSpriteBatch.End();
 
@@ -124,7 +123,7 @@ namespace Gravity
                     bool bTimeOut = false;
                     bool bSuccess = false;
 
-                    if (gameTime.ElapsedRealTime.TotalSeconds > 30.0f)
+                    if (gameTime.ElapsedGameTime.TotalSeconds > 30.0f)
                     {
                         bTimeOut = true;
 

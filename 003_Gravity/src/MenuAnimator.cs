@@ -55,7 +55,7 @@ namespace Gravity
             if (this.AnimatedControl.IsFocused || bIgnoreFocused)
             {
                 byte value = (byte)(Math.Abs(Math.Sin(gameTime.TotalGameTime.TotalSeconds * 4d*fSpeedMod)) * 200 + 55);
-                this.AnimatedControl.BackColor = new Microsoft.Xna.Framework.Graphics.Color(value, value, value, AnimatedControl.BackColor.A);
+                this.AnimatedControl.BackColor = new Microsoft.Xna.Framework.Color(value, value, value, AnimatedControl.BackColor.A);
                 float newSize = (float)Math.Abs(Math.Sin(gameTime.TotalGameTime.TotalSeconds * 3d*fSpeedMod)) * this.mScaleDiff + this.mMinScale;
                 int newWidth = (int)(this.mOriginalBounds.Width * newSize);
                 int newHeight = (int)(this.mOriginalBounds.Height * newSize);
@@ -66,12 +66,12 @@ namespace Gravity
             else
             {
                 this.AnimatedControl.Bounds = this.mOriginalBounds;
-                this.AnimatedControl.BackColor = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, AnimatedControl.BackColor.A);
+                this.AnimatedControl.BackColor = new Microsoft.Xna.Framework.Color(255, 255, 255, (int)AnimatedControl.BackColor.A);
             }
 
             if (this.AnimatedControl is LorlaRix.GUI.TrackBar)
             {
-                this.AnimatedControl.ForeColor = new Microsoft.Xna.Framework.Graphics.Color(AnimatedControl.BackColor.R, AnimatedControl.BackColor.G, AnimatedControl.BackColor.B, AnimatedControl.ForeColor.A);
+                this.AnimatedControl.ForeColor = new Microsoft.Xna.Framework.Color(AnimatedControl.BackColor.R, AnimatedControl.BackColor.G, AnimatedControl.BackColor.B, AnimatedControl.ForeColor.A);
             }
         }
 

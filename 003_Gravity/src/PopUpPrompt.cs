@@ -49,13 +49,14 @@ namespace Gravity
             m_oTextLabel = new LorlaRix.GUI.Label(15, 30, m_oMainFrame.Bounds.Width - 30, m_oMainFrame.Bounds.Height - 50);
             m_oOldBounds = m_oMainFrame.Bounds;
 
-            m_oMainFrame.BackColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0, 200);
+            m_oMainFrame.BackColor = new Microsoft.Xna.Framework.Color(0, 0, 0, 200);
             m_oMainFrame.AddChildControl(m_oTitleLabel);
             m_oMainFrame.AddChildControl(m_oTextLabel);
 
             m_oTextLabel.TextScale = 0.75f;
-            m_oTextLabel.TextAlign = LorlaRix.GUI.TextAlign.Top;
-            m_oTextLabel.NewLineMode = LorlaRix.GUI.NewLineMode.WordWrap;
+            m_oTextLabel.TextAlign = LorlaRix.GUI.TextAlign.Left;
+            m_oTextLabel.VerticalAlign = LorlaRix.GUI.VerticalAlign.Top;
+            m_oTextLabel.NewLineMode = LorlaRix.GUI.NewLineMode.Auto;
         }
 
         public PopUpPrompt(int width, int height)
@@ -66,13 +67,14 @@ namespace Gravity
             m_oTextLabel = new LorlaRix.GUI.Label(15, 30, m_oMainFrame.Bounds.Width - 30, m_oMainFrame.Bounds.Height - 50);
             m_oOldBounds = m_oMainFrame.Bounds;
 
-            m_oMainFrame.BackColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0, 200);
+            m_oMainFrame.BackColor = new Microsoft.Xna.Framework.Color(0, 0, 0, 200);
             m_oMainFrame.AddChildControl(m_oTitleLabel);
             m_oMainFrame.AddChildControl(m_oTextLabel);
 
             m_oTextLabel.TextScale = 0.75f;
-            m_oTextLabel.TextAlign = LorlaRix.GUI.TextAlign.Top;
-            m_oTextLabel.NewLineMode = LorlaRix.GUI.NewLineMode.WordWrap;
+            m_oTextLabel.TextAlign = LorlaRix.GUI.TextAlign.Left;
+            m_oTextLabel.VerticalAlign = LorlaRix.GUI.VerticalAlign.Top;
+            m_oTextLabel.NewLineMode = LorlaRix.GUI.NewLineMode.Auto;
         }
 
         public void Show(string szTitle, string szText)
@@ -138,7 +140,7 @@ namespace Gravity
         {            
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = LorlaRix.GUI.BorderRenderStyle.Circle;            
+            m_oMainFrame.BorderStyle = LorlaRix.GUI.BorderRenderStyle.Texture;            
              
             m_oLblAcceptText = new LorlaRix.GUI.Label(m_oMainFrame.Bounds.Width - 75 + m_oMainFrame.BorderSize * 2, 
                 m_oMainFrame.Bounds.Height - 32 - 5 + m_oMainFrame.BorderSize, 75, 32, m_oMainFrame);

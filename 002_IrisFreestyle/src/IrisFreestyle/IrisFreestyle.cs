@@ -1,27 +1,25 @@
-using Iris.Editing.Widgets;
-using Iris.Visualization;
 using Microsoft.Xna.Framework;
 
 namespace IrisFreestyle
 {
-    public class IrisFreestyle : Iris.IrisCore
+    public class IrisFreestyle : Gravity.GravityCore
     {
         private bool bStarted = false;
         private float m_fCreateHostTimer = 5; //the # of seconds to wait
         private float fTimer = 5; //the # of seconds to wait
 
         public IrisFreestyle()
-        : base(Iris.IrisVersion.Stage)
+        : base(Gravity.IrisVersion.Stage)
         {
-            Iris.Editing.Widgets.WidgetDictionary.Initialize();
-            Iris.Visualization.Visualizers.CustomVis.InitializeControllers();
+            Gravity.Editing.Widgets.WidgetDictionary.Initialize();
+            Gravity.Visualization.Visualizers.CustomVis.InitializeControllers();
         }
 
         protected override void Update(GameTime gameTime)
         {
-            if (gameTime.TotalRealTime.TotalSeconds > 8 && Iris.NetworkManager.ms_oNetworkingThread == null)
+            if (gameTime.TotalGameTime.TotalSeconds > 8 && Gravity.NetworkManager.ms_oNetworkingThread == null)
             {
-                Iris.NetworkManager.StartNetworking();
+                Gravity.NetworkManager.StartNetworking();
             }
 
             base.Update(gameTime);
@@ -37,9 +35,9 @@ namespace IrisFreestyle
         {
             base.Dispose(disposing);
 
-            Iris.NetworkManager.StopNetworking();
+            Gravity.NetworkManager.StopNetworking();
 
-            Iris.Editing.Widgets.WidgetDictionary.Cleanup();
+            Gravity.Editing.Widgets.WidgetDictionary.Cleanup();
         }
     }
 }

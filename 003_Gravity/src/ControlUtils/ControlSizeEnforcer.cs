@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using LorlaRix.Sprites;
 using LorlaRix.GUI;
 
 namespace Gravity.UI

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using LorlaRix;
 using LorlaRix.GUI;
-using LorlaRix.Serialization;
-using LorlaRix.UI.Elements;
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -50,7 +48,7 @@ namespace Gravity.Editing
 		public override void Update(GameTime gameTime, ControllerDataSet currentDataSet)
 		{
             base.Update(gameTime, currentDataSet);
-			m_Value = (float)Math.Abs(Math.Sin(gameTime.TotalRealTime.TotalSeconds * MathHelper.Pi * m_fRate));
+			m_Value = (float)Math.Abs(Math.Sin(gameTime.TotalGameTime.TotalSeconds * MathHelper.Pi * m_fRate));
 		}
 	}
 	

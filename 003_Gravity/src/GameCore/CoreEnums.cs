@@ -88,4 +88,12 @@ namespace Gravity
         PlacedLeft,
         PlacedRight
     }
+
+    /// <summary>
+    /// The edition of the program started on top of the game
+    /// </summary>
+    public enum IrisVersion
+    {
+        Stage
+    }
 }

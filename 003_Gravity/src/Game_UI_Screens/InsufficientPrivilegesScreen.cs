@@ -44,7 +44,7 @@ namespace Gravity
             base(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y,
                 mc_nWidth, mc_nHeight, game, null)
         {
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         public override void Activate()
@@ -71,7 +71,7 @@ namespace Gravity
             m_oMainFrame.BackColor = new Color((byte)0, (byte)0, (byte)0, (byte)200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Inside;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_oLblTitle = new Label(10, 10, m_oMainFrame.Bounds.Width - 20, 25, m_oMainFrame);
             m_oLblTitle.Font = Globals.mGameFontTitle;
@@ -80,8 +80,8 @@ namespace Gravity
             m_oLblInfoText = new Label(m_oLblTitle.Left, m_oLblTitle.Bottom + 8, m_oMainFrame.Bounds.Width - 20,
                 200, m_oMainFrame);
             m_oLblInfoText.Font = GameCore.mBasicFont;
-            m_oLblInfoText.NewLineMode = NewLineMode.Wrap;
-            m_oLblInfoText.TextAlign = TextAlign.TopLeft;
+            m_oLblInfoText.NewLineMode = NewLineMode.Auto;
+            m_oLblInfoText.TextAlign = TextAlign.Left;
             m_oLblInfoText.VerticalAlign = VerticalAlign.Top;
             m_oLblInfoText.TextScale = 0.75f;
             m_oLblInfoText.Text = InsufficientPrivelegesText;
@@ -90,7 +90,7 @@ namespace Gravity
             m_oLblBackText = new Label(m_oMainFrame.Bounds.Width -85,
                 m_oMainFrame.Bounds.Height - 32 - 5, 70, 32, m_oMainFrame);
             m_oLblBackText.TextScale = 0.75f;
-            m_oLblBackText.TextAlign = TextAlign.TopLeft;
+            m_oLblBackText.TextAlign = TextAlign.Left;
             m_oLblBackText.Text = Gravity.Strings.DialogClose;
 
             m_oCtrlBackIcon = new Control(m_oLblBackText.Left - 32 - 5, m_oLblBackText.Top, 
@@ -115,7 +115,7 @@ namespace Gravity
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();
 

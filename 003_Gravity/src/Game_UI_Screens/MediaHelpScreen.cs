@@ -43,7 +43,7 @@ namespace Gravity
         {
             mBounds = new Rectangle(mc_oNormalTopLeftEn.X, mc_oNormalTopLeftEn.Y,
                 mc_nWidthEn, mc_nHeightEn);
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         public override void Activate()
@@ -59,7 +59,7 @@ namespace Gravity
             m_oMainFrame.BackColor = new Color((byte)0, (byte)0, (byte)0, (byte)200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Inside;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_oLblTitle = new Label(10, 10, m_oMainFrame.Bounds.Width - 20, 25, m_oMainFrame);
             m_oLblTitle.Font = Globals.mGameFontTitle;
@@ -68,8 +68,9 @@ namespace Gravity
             m_oLblHelpText = new Label(m_oLblTitle.Left, m_oLblTitle.Bottom + 8 - 10, m_oMainFrame.Bounds.Width - 20,
                 300, m_oMainFrame);
             m_oLblHelpText.Font = GameCore.mBasicFont;
-            m_oLblHelpText.NewLineMode = NewLineMode.Wrap;
-            m_oLblHelpText.TextAlign = TextAlign.TopLeft;
+            m_oLblHelpText.NewLineMode = NewLineMode.Auto;
+            m_oLblHelpText.TextAlign = TextAlign.Left;
+            m_oLblHelpText.VerticalAlign = VerticalAlign.Top;
             m_oLblHelpText.TextScale = 0.75f;
             m_oLblHelpText.Text = "\t" + Gravity.Strings.MediaHelpDesc1 + "\n\n\t" +
                 Gravity.Strings.MediaHelpDesc2;
@@ -77,7 +78,7 @@ namespace Gravity
             m_oLblBackText = new Label(m_oMainFrame.Bounds.Width - 80,
                 m_oMainFrame.Bounds.Height - 32 - 5, 55, 32, m_oMainFrame);
             m_oLblBackText.TextScale = 0.75f;
-            m_oLblBackText.TextAlign = TextAlign.TopLeft;
+            m_oLblBackText.TextAlign = TextAlign.Left;
             m_oLblBackText.Text = Gravity.Strings.DialogBack;
 
             m_oCtrlBackIcon = new Control(m_oLblBackText.Left - 32 - 5, m_oLblBackText.Top, 
@@ -102,7 +103,7 @@ namespace Gravity
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();
 

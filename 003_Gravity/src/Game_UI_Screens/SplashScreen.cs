@@ -57,7 +57,7 @@ namespace Gravity
 
         public override bool ProcessMouse(MouseEvent mouseEvent, MouseButtons mouseButton)
         {
-            if (mouseEvent == MouseEvent.MouseDown && mScreenState != ScreenState.Closing)
+            if (mouseEvent == MouseEvent.MousePressed && mScreenState != ScreenState.Closing)
             {
                 mNextState = GravityGameStateSwitch.Visualizer;
                 Close();

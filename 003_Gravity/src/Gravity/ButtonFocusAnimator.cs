@@ -24,14 +24,14 @@ namespace Gravity
                 Button button = AnimatedControl as Button;
                 
                 int colorFloat = (int)(((System.Math.Sin(gameTime.TotalGameTime.TotalMilliseconds / 100.0) + 1) * 255) / 2);
-                button.MouseOverBackColor = new Color(255, 255, 255, (byte)colorFloat);
+                button.MouseOverBackColor = new Color(255, 255, 255, (int)colorFloat);
             }
             else if (AnimatedControl is Label)
             {
                 Label label = AnimatedControl as Label;
                 int colorFloat = (int)(((System.Math.Sin(gameTime.TotalGameTime.TotalMilliseconds / 200.0) + 1) * 255) / 2);
                 colorFloat = (int)(colorFloat * .33f + 168.3f);
-                label.ForeColor = new Color(255, 255, 255, (byte)colorFloat);
+                label.ForeColor = new Color(255, 255, 255, (int)colorFloat);
             }
             else if (AnimatedControl is TrackBar)
             {
@@ -40,7 +40,7 @@ namespace Gravity
                 if (trackBar.IsFocused)
                 {
                     int color = (int)(System.Math.Abs(System.Math.Sin(gameTime.TotalGameTime.TotalMilliseconds / 225.0)) * 175 + 80);
-                    trackBar.BackColor = trackBar.BorderColor = new Color((byte)color, (byte)color, (byte)color, 255);
+                    trackBar.BackColor = trackBar.BorderColor = new Color((int)color, (int)color, (int)color, 255);
                 }
                 else
                     trackBar.BackColor = trackBar.BorderColor = new Color(255, 255, 255, 255);
@@ -52,7 +52,7 @@ namespace Gravity
                 if (colorSelector.IsFocused)
                 {
                     int color = (int)(System.Math.Abs(System.Math.Sin(gameTime.TotalGameTime.TotalMilliseconds / 225.0)) * 175 + 80);
-                    colorSelector.BackColor = new Color((byte)color, (byte)color, (byte)color, 255);
+                    colorSelector.BackColor = new Color((int)color, (int)color, (int)color, 255);
                 }
                 else
                     colorSelector.BackColor = new Color(255, 255, 255, 255);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using LorlaRix;
-using LorlaRix.Audio;
 using LorlaRix.GUI;
 
 using Microsoft.Xna.Framework;

@@ -12,6 +12,17 @@ namespace Gravity
 {
     public class GameConfig
     {
+        /// <summary>
+        /// The border effects option: the values mBorderMode takes
+        /// </summary>
+        public enum BorderMode
+        {
+            Simple,
+            Normal,
+            Advanced,
+            Count
+        }
+
         #region Member Variables
         public bool mUIRumbleEnabled = false;
         public bool mGameRumbleEnabled = true;

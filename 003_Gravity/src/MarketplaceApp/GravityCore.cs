@@ -180,6 +180,14 @@ namespace Gravity
 
 
 
+    public readonly IrisVersion mVersion;
+
+    public GravityCore(IrisVersion eVersion)
+      : this()
+    {
+      mVersion = eVersion;
+    }
+
     public GravityCore()
     {
       m_oSignedInGamers = new SignedInGamer[4];
@@ -255,8 +263,6 @@ namespace Gravity
       SensorXNAKeyboard.ProcessKeyboardEvent += new KeyboardEventHandler(ProcessKeyboard);
       SensorXNAMouse.ProcessMouseEvent += new MouseEventHandler(ProcessMouse);
 
-      Sounds.Initialize();
-
       GameCore.mLineManager = new LineManager();
       Globals.Init();
       Frame.ms_eControllingIndex = null;
@@ -303,9 +309,7 @@ namespace Gravity
     protected override void PreparingDeviceSettings(object sender,
       PreparingDeviceSettingsEventArgs e)
     {
-      e.GraphicsDeviceInformation.PresentationParameters.MultiSampleType =
-                            MultiSampleType.TwoSamples;
-      e.GraphicsDeviceInformation.PresentationParameters.MultiSampleQuality = 0;
+      e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 2;
       base.PreparingDeviceSettings(sender, e);
     }
 
@@ -543,8 +547,7 @@ namespace Gravity
         TimeSpan maxFrameRate = new TimeSpan(0, 0, 0, 0, 499);
         if (gameTime.ElapsedGameTime.Ticks > maxFrameRate.Ticks)
         {
-          gameTime = new GameTime(gameTime.TotalRealTime, gameTime.ElapsedRealTime,
-                              gameTime.TotalGameTime, new TimeSpan(0, 0, 0, 0, 17));
+          gameTime = new GameTime(gameTime.TotalGameTime, new TimeSpan(0, 0, 0, 0, 17));
           bFrameRateRegulated = true;
         }
         else
@@ -818,7 +821,7 @@ namespace Gravity
     long nLastXboxMemory = 0;
     protected override void Draw(GameTime gameTime)
     {
-      GameCore.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+      GameCore.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
       GameCore.mGraphics.GraphicsDevice.Clear(Color.Black);
 
       if (!bFirstFrameRendered)
@@ -929,7 +932,7 @@ namespace Gravity
       }
 
       GameObject.mVerticiesRendered = 0;
-      GameCore.mGraphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
+      GameCore.mGraphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
       base.Draw(gameTime);
     }
 

@@ -14,15 +14,6 @@ using LorlaRix.Sensor;
 
 namespace Gravity
 {
-    public enum RollingMenuAlignment
-    {
-        ScreenLeft,
-        ScreenRight,
-        PlacedLeft,
-        PlacedRight
-    }
-
-
     public partial class RollingMenu : Control
     {
         private const float mc_fTextScale = 1.0f;
@@ -1308,7 +1299,7 @@ namespace Gravity
                 }
                 else
                 {
-                    m_fTimeDirectionHeld += (float)(GameCore.mGameTime.ElapsedRealTime.TotalSeconds);
+                    m_fTimeDirectionHeld += (float)(GameCore.mGameTime.ElapsedGameTime.TotalSeconds);
                 }
             }
             else if (bInverseDirectionHeld == true)
@@ -1319,7 +1310,7 @@ namespace Gravity
                 }
                 else
                 {
-                    m_fTimeDirectionHeld += (float)(GameCore.mGameTime.ElapsedRealTime.TotalSeconds);
+                    m_fTimeDirectionHeld += (float)(GameCore.mGameTime.ElapsedGameTime.TotalSeconds);
                 }
             }
 

@@ -27,7 +27,7 @@ namespace Gravity
         {
             //position is NOT center
             this.mBounds = new Rectangle(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight);
-            this.mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            this.mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         //========================================================================================
@@ -49,7 +49,7 @@ namespace Gravity
             m_oMainFrame.BackColor = new Color(0, 0, 0, 200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.KinectMediaDisplay;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
             #endregion Set-up Main Control Frame
 
             base.LoadContent();
@@ -73,7 +73,7 @@ namespace Gravity
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             this.m_oMainFrame.Draw();
 

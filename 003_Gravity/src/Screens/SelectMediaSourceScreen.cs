@@ -40,7 +40,7 @@ namespace Gravity
         public SelectMediaSourceScreen(Game game) :
             base(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight, game, null)
         {
-            this.mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            this.mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         //========================================================================================
@@ -99,7 +99,7 @@ namespace Gravity
             m_oMainFrame.BackColor = new Color(0, 0, 0, 200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.KinectMediaDisplay;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             #region Title
             this.m_oLblTitle = new Label(10, 10, m_oMainFrame.Bounds.Width - 20, 25, m_oMainFrame);
@@ -117,7 +117,7 @@ namespace Gravity
             this.m_oLblInfo.TextScale = 0.75f;
             this.m_oLblInfo.TextAlign = TextAlign.Left;
 
-            this.m_oLblInfo.NewLineMode = NewLineMode.Truncate;
+            this.m_oLblInfo.NewLineMode = NewLineMode.Auto;
             this.m_oLblInfo.Text = "\t" + Strings.SelectMediaSourceDesc;
             #endregion Info label
 
@@ -213,7 +213,7 @@ namespace Gravity
         {
             if (sender.Tag == null && controlEvent == ControlEvents.Click)
             {
-                GravityCore.Instance.mVisualizerScreen.PlayBrataRenDemo();
+                GravityCore.Instance.mVisualizerScreen.PlayDjSelverixDemo();
                 this.mNextState = GravityGameStateSwitch.MainMenu;
                 this.Close();
             }
@@ -250,7 +250,7 @@ namespace Gravity
                 #endregion Selected/Accepted Item in list
 
                     #region We've highlighted an item in the list
-                case ControlEvents.GainFocus:
+                case ControlEvents.Enter:
                     if (sender.Tag != null && sender.Tag is MediaSource && (sender.Tag as MediaSource).MediaSourceType == MediaSourceType.WindowsMediaConnect && Guide.IsTrialMode)
                     {
                         this.m_oCtrlAcceptIcon.IsVisible = false;
@@ -285,7 +285,7 @@ namespace Gravity
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             this.m_oMainFrame.Draw();
 

@@ -136,7 +136,7 @@ namespace Gravity.Editing.Widgets.MiniViz
             mNumPrimitives = numPrimitives;
             mNumIndices = numIndicies;
 
-            mBytesPerVertex = VertexPositionColorTexture.SizeInBytes;
+            mBytesPerVertex = VertexPositionColorTexture.VertexDeclaration.VertexStride;
 
             mIndicies = new short[mNumIndices];
 
@@ -160,11 +160,11 @@ namespace Gravity.Editing.Widgets.MiniViz
                 }
             }
 
-            mVertexDeclaration = new VertexDeclaration(GameCore.GraphicsDevice, VertexPositionColorTexture.VertexElements);
-            mVertexBuffer = new VertexBuffer(GameCore.mGraphics.GraphicsDevice, mNumVertices * mBytesPerVertex, BufferUsage.None);
+            mVertexDeclaration = VertexPositionColorTexture.VertexDeclaration;
+            mVertexBuffer = new VertexBuffer(GameCore.mGraphics.GraphicsDevice, mVertexDeclaration, mNumVertices, BufferUsage.None);
             mVertexBuffer.SetData<VertexPositionColorTexture>(mVerticies);
 
-            mIndexBuffer = new IndexBuffer(GameCore.mGraphics.GraphicsDevice, mNumIndices * sizeof(short), BufferUsage.None, IndexElementSize.SixteenBits);
+            mIndexBuffer = new IndexBuffer(GameCore.mGraphics.GraphicsDevice, IndexElementSize.SixteenBits, mNumIndices, BufferUsage.None);
             mIndexBuffer.SetData<short>(mIndicies);
 
             for (int iii = 0; iii < mc_nHistoryLength; iii++)
@@ -173,7 +173,7 @@ namespace Gravity.Editing.Widgets.MiniViz
                 m_afHistorySpeed[iii] = 0.0f;
                 m_afHistoryTimer[iii] = 0.0f;
 
-                m_aoHistoryBuffers[iii] = new VertexBuffer(GameCore.mGraphics.GraphicsDevice, mNumVertices * mBytesPerVertex, BufferUsage.None);
+                m_aoHistoryBuffers[iii] = new VertexBuffer(GameCore.mGraphics.GraphicsDevice, mVertexDeclaration, mNumVertices, BufferUsage.None);
                 m_aoHistoryBuffers[iii].SetData<VertexPositionColorTexture>(m_aoHistoryVerts[iii]);
                 m_aoHistoryBuffers[iii].Tag = iii;
             }
@@ -309,9 +309,8 @@ namespace Gravity.Editing.Widgets.MiniViz
 
         private void DrawVertexBuffer(VertexBuffer buffer, Matrix matrix)
         {
-            GameCore.GraphicsDevice.RenderState.CullMode = CullMode.None;
-            GameCore.mGraphics.GraphicsDevice.Vertices[0].SetSource(buffer, 0, mBytesPerVertex);
-            GameCore.mGraphics.GraphicsDevice.VertexDeclaration = mVertexDeclaration;
+            GameCore.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
+            GameCore.mGraphics.GraphicsDevice.SetVertexBuffer(buffer);
             GameCore.mGraphics.GraphicsDevice.Indices = mIndexBuffer;
 
             Effect effect = WidgetResources.PolygonEffect;
@@ -321,16 +320,13 @@ namespace Gravity.Editing.Widgets.MiniViz
 
             effect.Parameters["sourceTexture"].SetValue(Globals.mWhiteTexture);
 
-            effect.Begin(SaveStateMode.SaveState);
             for (int i = 0; i < effect.CurrentTechnique.Passes.Count; ++i)
             {
-                effect.CurrentTechnique.Passes[i].Begin();
-                GameCore.mGraphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, mNumVertices, 0, mNumPrimitives);
-                effect.CurrentTechnique.Passes[i].End();
+                effect.CurrentTechnique.Passes[i].Apply();
+                GameCore.mGraphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, mNumPrimitives);
             }
-            effect.End();
 
-            GameCore.mGraphics.GraphicsDevice.Vertices[0].SetSource(null, 0, 0);
+            GameCore.mGraphics.GraphicsDevice.SetVertexBuffer(null);
         }
 
         public void UpdateTransform(GameTime gameTime)

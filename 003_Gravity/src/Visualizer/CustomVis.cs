@@ -167,9 +167,15 @@ namespace Gravity.Visualization.Visualizers
         }
         public static void WriteRandomVisualizerToPacket(PacketWriter packetWriter, string szName, string szAuthor)
         {
+            packetWriter.Write(CustomVisVersion);
             packetWriter.Write(System.Guid.NewGuid().ToString());
             packetWriter.Write(szName);
             packetWriter.Write(szAuthor);
+            packetWriter.Write(szAuthor);
+            packetWriter.Write(false);
+            packetWriter.Write(false);
+            packetWriter.Write(false);
+            packetWriter.Write(false);
             packetWriter.Write(false);
 
             packetWriter.Write((new System.DateTime(
@@ -207,7 +213,8 @@ namespace Gravity.Visualization.Visualizers
                 packetWriter.Write(true);
                 packetWriter.Write(FadeSettings.DefaultFadeSpeed);
                 packetWriter.Write(FadeSettings.DefaultRotationSpeed);
-                packetWriter.Write(FadeSettings.DefaultScrollSpeed);
+                packetWriter.Write(FadeSettings.DefaultScrollSpeed.X);
+                packetWriter.Write(FadeSettings.DefaultScrollSpeed.Y);
                 packetWriter.Write(FadeSettings.DefaultZoomSpeed);
             }
             else
@@ -218,6 +225,10 @@ namespace Gravity.Visualization.Visualizers
             if (GameCore.mRandom.Next(2) == 0)
             {
                 packetWriter.Write(true);
+                packetWriter.Write(true);
+                packetWriter.Write(Color.White.R);
+                packetWriter.Write(Color.White.G);
+                packetWriter.Write(Color.White.B);
             }
             else
             {
@@ -230,7 +241,7 @@ namespace Gravity.Visualization.Visualizers
 
             for (int i = 0; i < iWidgetCount; i++)
             {
-                IWidget oWidget = WidgetDictionary.CreateWidgetByID(GameCore.mRandom.Next(WidgetDictionary.m_DictionaryByID.Count) + 1);
+                IWidget oWidget = WidgetDictionary.CreateWidgetByID(WidgetDictionary.m_DictionaryByID.Keys.ElementAt(GameCore.mRandom.Next(WidgetDictionary.m_DictionaryByID.Count)));
                 oWidget.ScreenPosition = new Vector2(GameCore.mRandom.Next(GameCore.mFixedDrawingWidth), GameCore.mRandom.Next(GameCore.mFixedDrawingHeight));
 
                 List<ControllerSlot> slots = oWidget.GetControllerSlots();
@@ -242,9 +253,10 @@ namespace Gravity.Visualization.Visualizers
                 int iWidgetClassID = oWidget.GetWidgetClassID();
                 packetWriter.Write(iWidgetClassID);
                 oWidget.WriteToPacket(packetWriter);
+                packetWriter.Write(int.MaxValue);
             }
 
-            packetWriter.Write(0);
+            packetWriter.Write(int.MaxValue - 1);
         }
         public void WriteToPacket(BinaryWriter packetWriter)
         {
@@ -426,7 +438,7 @@ namespace Gravity.Visualization.Visualizers
             }
             int j = 0;
 
-            for (int i = 0; i < (int)WidgetRenderMode.MAXVALUE; i++)
+            for (int i = 0; i < (int)WidgetRenderMode.NumRenderModes; i++)
             {
                 WidgetRenderMode mode = ((WidgetRenderMode)i);
 
@@ -438,9 +450,8 @@ namespace Gravity.Visualization.Visualizers
                     case WidgetRenderMode.InstantLate:
                     case WidgetRenderMode.InstantLast:
                         GameCore.mSpriteBatch.Begin(
-                            SpriteBlendMode.AlphaBlend,
-                        SpriteSortMode.Deferred,
-                        SaveStateMode.None);
+                            SpriteSortMode.Deferred,
+                        BlendState.NonPremultiplied);
                         break;
                     case WidgetRenderMode.OrderedFirst:
                     case WidgetRenderMode.OrderedEarly:
@@ -448,9 +459,8 @@ namespace Gravity.Visualization.Visualizers
                     case WidgetRenderMode.OrderedLate:
                     case WidgetRenderMode.OrderedLast:
                         GameCore.mSpriteBatch.Begin(
-                            SpriteBlendMode.AlphaBlend,
-                        SpriteSortMode.BackToFront,
-                        SaveStateMode.None);
+                            SpriteSortMode.BackToFront,
+                        BlendState.NonPremultiplied);
                         break;
                     case WidgetRenderMode.CustomLast:
                         break;

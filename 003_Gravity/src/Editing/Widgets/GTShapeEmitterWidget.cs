@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using LorlaRix;
 using LorlaRix.Graphics;
 using LorlaRix.GUI;
-using LorlaRix.Timing;
-using LorlaRix.Serialization;
 
 namespace Gravity.Editing.Widgets.GeometryTheme
 {

@@ -81,6 +81,15 @@ namespace Gravity.Editing.Widgets
     }
 
     /// <summary>
+    /// Classes of widgets counted in WidgetDictionary.m_ActiveWidgetCount (keyed by class ID)
+    /// </summary>
+    public enum WidgetClassification
+    {
+        GravityWell = (int)WidgetClassID.GravityWell,
+        Projectile = (int)WidgetClassID.SpaceshipSpawner
+    }
+
+    /// <summary>
     /// The various parameter value types, each containing a specific subset of objects
     /// </summary>
     public enum ParameterValueType

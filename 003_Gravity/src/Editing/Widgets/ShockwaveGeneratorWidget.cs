@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using LorlaRix;
 using LorlaRix.Graphics;
 using LorlaRix.GUI;
-using LorlaRix.Serialization;
-using LorlaRix.Timing;
 
 namespace Gravity.Editing.Widgets
 {

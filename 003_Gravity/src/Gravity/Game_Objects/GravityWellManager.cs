@@ -47,12 +47,12 @@ namespace Gravity.Game_Objects
 
 		public GravityWellManager()
 		{
-			this.m_oSpawnWellDelayCurve.CurveBehavior = CurveBehavior.Loop;
-			this.m_oSpawnVoidDelayCurve.CurveBehavior = CurveBehavior.Loop;
-			this.m_oSpawnWellCountCurve.CurveBehavior = CurveBehavior.Loop;
-			this.m_oSpawnVoidCountCurve.CurveBehavior = CurveBehavior.Loop;
+			this.m_oSpawnWellDelayCurve.CurveBehavior = CurveBehavior.Step;
+			this.m_oSpawnVoidDelayCurve.CurveBehavior = CurveBehavior.Step;
+			this.m_oSpawnWellCountCurve.CurveBehavior = CurveBehavior.Step;
+			this.m_oSpawnVoidCountCurve.CurveBehavior = CurveBehavior.Step;
 			this.m_oMultiplierRequisiteCurve.CurveBehavior = CurveBehavior.Lerp;
-			this.m_oGameTokenCountCurve.CurveBehavior = CurveBehavior.Loop;
+			this.m_oGameTokenCountCurve.CurveBehavior = CurveBehavior.Step;
 
 			this.Reset();
 		}
@@ -94,7 +94,7 @@ namespace Gravity.Game_Objects
 					this.m_oSpawnWellDelayCurve.AddEntry(120.0f, 6.0f);
 					this.m_oSpawnWellDelayCurve.AddEntry(240.0f, 4.0f);
 
-					this.m_oSpawnWellCountCurve.CurveBehavior = CurveBehavior.Loop;
+					this.m_oSpawnWellCountCurve.CurveBehavior = CurveBehavior.Step;
 					this.m_oSpawnWellCountCurve.AddEntry(0.0f, 1.0f);
 					this.m_oSpawnWellCountCurve.AddEntry(45.0f, 2.0f);
 					this.m_oSpawnWellCountCurve.AddEntry(90.0f, 3.0f);
@@ -461,10 +461,10 @@ namespace Gravity.Game_Objects
 		{
 			GameCore.mSpriteBatch.Begin();
 
-			UtilityFunctions.DrawShadowedText(new Vector2(800, 75), 1.0f, "Time = " + this.m_fTotalGameTime.ToString() + " -- Timer Mod = " + this.m_fGlobalTimerModifier.ToString(), GameCore.mBasicFont, GUI.TextAlign.Center, Color.White);
+			UtilityFunctions.DrawShadowedText(new Vector2(800, 75), 1.0f, "Time = " + this.m_fTotalGameTime.ToString() + " -- Timer Mod = " + this.m_fGlobalTimerModifier.ToString(), GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);
 
-			UtilityFunctions.DrawShadowedText(new Vector2(800, 100), 1.0f, "Spawn Delay", GameCore.mBasicFont, GUI.TextAlign.Center, Color.White);
-			UtilityFunctions.DrawShadowedText(new Vector2(800, 125), 1.0f, this.m_fGravityWellSpawnTimer.ToString(), GameCore.mBasicFont, GUI.TextAlign.Center, Color.White);
+			UtilityFunctions.DrawShadowedText(new Vector2(800, 100), 1.0f, "Spawn Delay", GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);
+			UtilityFunctions.DrawShadowedText(new Vector2(800, 125), 1.0f, this.m_fGravityWellSpawnTimer.ToString(), GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);
 
 			for (int i = 0; i < this.m_oSpawnWellDelayCurve.Keys.Count; i++)
 			{
@@ -474,12 +474,12 @@ namespace Gravity.Game_Objects
 				{
 					c = new Color((byte)0, (byte)255, (byte)0);
 				}
-				UtilityFunctions.DrawShadowedText(new Vector2(800, 150 + (i * 25)), 1.0f, this.m_oSpawnWellDelayCurve.Keys[i].ToString() + " - ", GameCore.mBasicFont, GUI.TextAlign.Right, c);
-				UtilityFunctions.DrawShadowedText(new Vector2(800, 150 + (i * 25)), 1.0f, this.m_oSpawnWellDelayCurve.Values[i].ToString(), GameCore.mBasicFont, GUI.TextAlign.Left, c);
+				UtilityFunctions.DrawShadowedText(new Vector2(800, 150 + (i * 25)), 1.0f, this.m_oSpawnWellDelayCurve.Keys[i].ToString() + " - ", GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Right, c);
+				UtilityFunctions.DrawShadowedText(new Vector2(800, 150 + (i * 25)), 1.0f, this.m_oSpawnWellDelayCurve.Values[i].ToString(), GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Left, c);
 			}
 
-			UtilityFunctions.DrawShadowedText(new Vector2(1000, 100), 1.0f, "Spawn Count", GameCore.mBasicFont, GUI.TextAlign.Center, Color.White);
-			UtilityFunctions.DrawShadowedText(new Vector2(1000, 125), 1.0f, this.m_fTotalGameTime.ToString(), GameCore.mBasicFont, GUI.TextAlign.Center, Color.White);
+			UtilityFunctions.DrawShadowedText(new Vector2(1000, 100), 1.0f, "Spawn Count", GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);
+			UtilityFunctions.DrawShadowedText(new Vector2(1000, 125), 1.0f, this.m_fTotalGameTime.ToString(), GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);
 
 			for (int i = 0; i < this.m_oSpawnWellCountCurve.Keys.Count; i++)
 			{
@@ -489,8 +489,8 @@ namespace Gravity.Game_Objects
 				{
 					c = new Color((byte)0, (byte)255, (byte)0);
 				}
-				UtilityFunctions.DrawShadowedText(new Vector2(1000, 150 + (i * 25)), 1.0f, this.m_oSpawnWellCountCurve.Keys[i].ToString() + " - ", GameCore.mBasicFont, GUI.TextAlign.Right, c);
-				UtilityFunctions.DrawShadowedText(new Vector2(1000, 150 + (i * 25)), 1.0f, this.m_oSpawnWellCountCurve.Values[i].ToString(), GameCore.mBasicFont, GUI.TextAlign.Left, c);
+				UtilityFunctions.DrawShadowedText(new Vector2(1000, 150 + (i * 25)), 1.0f, this.m_oSpawnWellCountCurve.Keys[i].ToString() + " - ", GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Right, c);
+				UtilityFunctions.DrawShadowedText(new Vector2(1000, 150 + (i * 25)), 1.0f, this.m_oSpawnWellCountCurve.Values[i].ToString(), GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Left, c);
 			}
 
 			GameCore.mSpriteBatch.End();

@@ -12,12 +12,9 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using LorlaRix;
 using LorlaRix.Graphics;
-using LorlaRix.Controllers;
-using LorlaRix.Configuration;
 using LorlaRix.Sensor;
 using LorlaRix.GUI;
 
-using Gravity.Common;
 using Gravity.Game_Objects;
 using Gravity.Visualization;
 using Gravity.Visualization.Visualizers;
@@ -323,7 +320,7 @@ namespace Gravity
             ms_oNowPlayingMenu.SourceCollection = null;
             ms_oNowPlayingMenu.ClearEntries();
             ms_oNowPlayingMenu.SetSize(1);
-            ms_oNowPlayingMenu.Tags[0] = ms_oDjSelverixSong;
+            ms_oNowPlayingMenu.Tags[0] = oPlaySong;
             ms_oNowPlayingMenu.Entries[0] = oPlaySong.Name;
 
             MediaPlayer.Play(oPlaySong);
@@ -691,7 +688,7 @@ namespace Gravity
         /// </summary>
         public override void Render()
         {
-            GameCore.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+            GameCore.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
 
             if (Globals.fTimeSinceVisualizerChanged == 0.0f && m_oPreviousVisualizer != null)
             {
@@ -781,7 +778,7 @@ namespace Gravity
 
             if (!m_oActiveVisualizer.BloomEnabled && m_oActiveVisualizer.PostProcessingEnabled)
             {
-                m_oInversePP.ApplyPostProcessToCurrentRenderTarget(SpriteBlendMode.AlphaBlend, m_oActiveVisualizer.PostProcessSettings.BlendColor);
+                m_oInversePP.ApplyPostProcessToCurrentRenderTarget(BlendState.NonPremultiplied, m_oActiveVisualizer.PostProcessSettings.BlendColor);
             }
 
             m_oGravityGame.DrawDebug();
@@ -1383,7 +1380,7 @@ namespace Gravity
 
             m_oCurrentSongFader = new ControlFader(0.5f);
             m_oCurrentSongFadingDummy = new Control(0, 0, 2, 2, m_oMainFrame);
-            m_oCurrentSongFadingDummy.BackColor = Color.TransparentBlack;
+            m_oCurrentSongFadingDummy.BackColor = Color.Transparent;
             m_oCurrentSongFadingDummy.ControlAnimator = m_oCurrentSongFader;
             m_oCurrentSongFadingDummy.Opacity = 0.0f;
         }

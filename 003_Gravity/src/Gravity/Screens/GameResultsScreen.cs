@@ -35,7 +35,7 @@ namespace Gravity.Screens
         public GameResultsScreen(Game game)
             : base(0, 0, 1, 1, game, null)
         {
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         public override void Activate()
@@ -233,7 +233,7 @@ namespace Gravity.Screens
             m_oMainFrame.BackColor = new Color(0, 0, 0, 200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Running_Animation;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_oLblDifficulty = (m_oMainFrame.AutoCreateDictionary["Difficulty"] as Label);
             m_oLblDifficulty.Font = Globals.mGameFontBoldItalic;
@@ -273,8 +273,8 @@ namespace Gravity.Screens
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, 
-                SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, 
+                BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();
 

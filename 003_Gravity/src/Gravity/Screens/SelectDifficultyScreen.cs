@@ -44,7 +44,7 @@ namespace Gravity.Screens
 			: base(0, 0, 1, 1, game, null)
 		{
 			mBounds = new Rectangle(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight);
-			mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+			mScreenBlendMode = BlendState.NonPremultiplied;
 		}
 		#endregion
 
@@ -76,16 +76,16 @@ namespace Gravity.Screens
 		#region LoadContent
 		public override void LoadContent()
 		{
-			mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+			mScreenBlendMode = BlendState.NonPremultiplied;
 
 			GUITemplate oDifficultyTemplate = GameCore.mContent.Load<GUITemplate>(@"GUI Templates\SelectDifficulty");
 
 			m_oMainFrame = new Frame(base.Bounds.Left, base.Bounds.Top, mc_nWidth, mc_nHeight);
 			m_oMainFrame.AutoCreateChildControls(oDifficultyTemplate);
-			((Control)m_oMainFrame).BackColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0, 200);
+			((Control)m_oMainFrame).BackColor = new Microsoft.Xna.Framework.Color(0, 0, 0, 200);
 			((Control)m_oMainFrame).DrawBorder = true;
 			((Control)m_oMainFrame).BorderSize = 10;
-			((Control)m_oMainFrame).BorderStyle = BorderRenderStyle.MultiImage;
+			((Control)m_oMainFrame).BorderStyle = BorderRenderStyle.Texture;
 
 			#region GUI Control assignment
 
@@ -143,7 +143,7 @@ namespace Gravity.Screens
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.MouseClicked:
+				case ControlEvents.Click:
 					if (m_bLocked)
 						return;
 
@@ -153,11 +153,11 @@ namespace Gravity.Screens
 					Close();
 					break;
 
-				case ControlEvents.MouseOverTile:
+				case ControlEvents.Enter:
 					m_bLocked = false;
 					m_oLblDescription.VerticalAlign = LorlaRix.GUI.VerticalAlign.Top;
 					m_oLblDescription.Text = "\tThis is the easy difficulty mode for the G! Noob!\n\t - Gravity Wells are less powerful.\n\t - No Comets.\n\t - No Space Voids.";
-					((Control)m_oLblDescription).ForeColor = Microsoft.Xna.Framework.Graphics.Color.White;
+					((Control)m_oLblDescription).ForeColor = Microsoft.Xna.Framework.Color.White;
 
 					((Control)m_oLblLockedDesc).IsVisible = false;
 
@@ -171,7 +171,7 @@ namespace Gravity.Screens
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.MouseClicked:
+				case ControlEvents.Click:
 					if (m_bLocked)
 						return;
 
@@ -181,11 +181,11 @@ namespace Gravity.Screens
 					Close();
 					break;
 
-				case ControlEvents.MouseOverTile:
+				case ControlEvents.Enter:
 					m_bLocked = false;
 					m_oLblDescription.VerticalAlign = LorlaRix.GUI.VerticalAlign.Top;
 					m_oLblDescription.Text = "\tThis is the normal difficulty mode for the average G! player!\n\t - Gravity Wells are of average power.\n\t - Comets occasionally appear.\n\t - No Space Voids";
-					((Control)m_oLblDescription).ForeColor = Microsoft.Xna.Framework.Graphics.Color.White;
+					((Control)m_oLblDescription).ForeColor = Microsoft.Xna.Framework.Color.White;
 
 					((Control)m_oLblLockedDesc).IsVisible = false;
 
@@ -199,7 +199,7 @@ namespace Gravity.Screens
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.MouseClicked:
+				case ControlEvents.Click:
 					if (m_bLocked)
 					{
 						mPurchasePrompt.Show("Difficulty Locked", "\tThis Difficulty is locked in the trial version.  Would you like to Purchase G! so that you can play this difficulty?");
@@ -212,11 +212,11 @@ namespace Gravity.Screens
 					Close();
 					break;
 
-				case ControlEvents.MouseOverTile:
+				case ControlEvents.Enter:
 					m_bLocked = Guide.IsTrialMode;
 					m_oLblDescription.VerticalAlign = LorlaRix.GUI.VerticalAlign.Top;
 					m_oLblDescription.Text = "\tThis is the hard difficulty mode for the Epic G! player!\n\t - Gravity Wells are very powerful.\n\t - Comets frequently appear.\n\t - Space Voids will now occur.";
-					((Control)m_oLblDescription).ForeColor = m_bLocked ? Microsoft.Xna.Framework.Graphics.Color.Gray : Microsoft.Xna.Framework.Graphics.Color.White;
+					((Control)m_oLblDescription).ForeColor = m_bLocked ? Microsoft.Xna.Framework.Color.Gray : Microsoft.Xna.Framework.Color.White;
 
 					((Control)m_oLblLockedDesc).IsVisible = m_bLocked;
 					m_oLblLockedDesc.Text = "This Difficulty cannot be accessed in Trial Mode!  Unlock to Play!";
@@ -231,7 +231,7 @@ namespace Gravity.Screens
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.MouseClicked:
+				case ControlEvents.Click:
 					if (m_bLocked)
 						return;
 
@@ -241,13 +241,13 @@ namespace Gravity.Screens
 					Close();
 					break;
 
-				case ControlEvents.MouseOverTile:
+				case ControlEvents.Enter:
 					m_bLocked = true;
 					for (int i = 0; i < 4; ++i)
 					{
 						if (GravityCore.Instance.m_oSignedInGamers[i] != null)
 						{
-							if (Accomplishments.AreAllAccomplishmentsUnlocked(GravityCore.Instance.m_oSignedInGamers[i].Gamertag) >= UnlockState.Unlocked)
+							if (Accomplishments.AreAllAccomplishmentsUnlocked(GravityCore.Instance.m_oSignedInGamers[i].Gamertag) >= AccomplishmentLevel.Gold)
 							{
 								m_bLocked = false;
 								break;
@@ -257,7 +257,7 @@ namespace Gravity.Screens
 
 					m_oLblDescription.VerticalAlign = LorlaRix.GUI.VerticalAlign.Middle;
 					m_oLblDescription.Text = "\tThis is the most difficult game mode in G!  Only the most EXTREME and skilled player will be able to handle it.  Do you have what it takes!?";
-					((Control)m_oLblDescription).ForeColor = m_bLocked ? Microsoft.Xna.Framework.Graphics.Color.Gray : Microsoft.Xna.Framework.Graphics.Color.White;
+					((Control)m_oLblDescription).ForeColor = m_bLocked ? Microsoft.Xna.Framework.Color.Gray : Microsoft.Xna.Framework.Color.White;
 
 					((Control)m_oLblLockedDesc).IsVisible = m_bLocked;
 					m_oLblLockedDesc.Text = "To access this Difficulty, you must unlock all Accomplishments in Epic Difficulty!";
@@ -291,7 +291,7 @@ namespace Gravity.Screens
 		#region Graphic functions
 		public override void BeginRender()
 		{
-			if (mScreenState == ScreenState.Opened && m_oMainFrame.Opacity == 1.0f)
+			if (mScreenState == ScreenState.Open && m_oMainFrame.Opacity == 1.0f)
 				return;
 
 
@@ -303,7 +303,7 @@ namespace Gravity.Screens
 
 		public override void Render()
 		{
-			GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+			GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 			m_oMainFrame.Draw();
 			GameCore.mSpriteBatch.End();
 
@@ -328,11 +328,11 @@ namespace Gravity.Screens
 
 		public override GameStateSwitch Update(GameTime gameTime)
 		{
-			if (base.ScreenState == ScreenState.Opened)
+			if (base.ScreenState == ScreenState.Open)
 			{
 				if (m_oBtnHard.IsFocused && bWasTrialMode && !Guide.IsTrialMode)
 				{
-					m_oBtnHard_ControlEvent(m_oBtnHard, ControlEvents.MouseOverTile);
+					m_oBtnHard_ControlEvent(m_oBtnHard, ControlEvents.Enter);
 				}
 				bWasTrialMode = Guide.IsTrialMode;
 

@@ -25,7 +25,7 @@ namespace Gravity.Editing
             oGroup1 = new VisualizationGroup(initData, 0, 15, 0.1f);
             oGroup2 = new VisualizationGroup(initData, 16, 30, 0.1f);
             oGroup3 = new VisualizationGroup(initData, 31, 45, 0.1f);
-            oGroup4 = new VisualizationGroup(initData, 51, 75, 0.1f);
+            oGroup4 = new VisualizationGroup(initData, 46, 75, 0.1f);
             oGroup5 = new VisualizationGroup(initData, 76, 100, 0.1f);
             oGroup6 = new VisualizationGroup(initData, 101, 130, 0.1f);
             oGroup7 = new VisualizationGroup(initData, 131, 160, 0.1f);

@@ -343,7 +343,7 @@ namespace Gravity.Game_Objects
 
         public void RemoveSprite(int index)
         {
-            m_oGrid.SpriteArray[index].Color = Color.TransparentBlack;
+            m_oGrid.SpriteArray[index].Color = Color.Transparent;
             m_oRemoveQueue.Enqueue(index);
         }
         #endregion

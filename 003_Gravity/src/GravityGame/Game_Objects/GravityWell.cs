@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using LorlaRix;
-using Gravity.Visualization.Visualizers.ReactiveVis;
 using Microsoft.Xna.Framework.Audio;
 #endregion
 

@@ -173,7 +173,7 @@ namespace Gravity.Game_Objects
         public PlayerWell(PlayerIndex playerIndex)
         {
             //add the ranges for the orb radii!
-            m_oOrbitDistanceCurve.CurveBehavior = CurveBehavior.Constant;
+            m_oOrbitDistanceCurve.CurveBehavior = CurveBehavior.Step;
             float addon = 5.0f;
             float current = 0;
             for (int x = 3; x < 45; x += 3)

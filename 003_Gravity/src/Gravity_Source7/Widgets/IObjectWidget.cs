@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using LorlaRix.Sensor;
 using LorlaRix;
 using Microsoft.Xna.Framework.Input;
-using Gravity.Entities;
-using Gravity.Editing.Indicators;
 
 namespace Gravity.Editing.Widgets
 {

@@ -34,7 +34,7 @@ namespace Gravity
         public NoMediaFoundScreen(Game game)
             : base(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight, game, null)
         {
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
         #endregion
 
@@ -53,7 +53,7 @@ namespace Gravity
             m_oMainFrame.BackColor = new Color((byte)0, (byte)0, (byte)0, (byte)200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Tiled;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_oLblTitle = new Label(10, 10, m_oMainFrame.Bounds.Width - 20, 25, m_oMainFrame);
             m_oLblTitle.Font = Globals.mGameFontTitle;
@@ -62,7 +62,7 @@ namespace Gravity
 
             m_oLblInfoText = new Label(m_oLblTitle.Left, m_oLblTitle.Bottom + 8 - 15, m_oMainFrame.Bounds.Width - 20, 200, m_oMainFrame);
             m_oLblInfoText.Font = GameCore.mBasicFont;
-            m_oLblInfoText.NewLineMode = NewLineMode.WordWrap;
+            m_oLblInfoText.NewLineMode = NewLineMode.Auto;
             m_oLblInfoText.TextAlign = TextAlign.Left;
             m_oLblInfoText.TextScale = 0.75f;
             m_oLblInfoText.Text = "\t" + Strings.NoMusicFoundDesc + "  The G! Soundtrack will now play.";
@@ -85,7 +85,7 @@ namespace Gravity
         {
             
 
-            if (ScreenState == ScreenState.FullyOpened && m_oMainFrame.Opacity == 1.0f)
+            if (ScreenState == ScreenState.Open && m_oMainFrame.Opacity == 1.0f)
                 return;
 
             m_oMainFrame.Opacity = mPercentOpened;
@@ -98,7 +98,7 @@ namespace Gravity
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();            
             
@@ -119,7 +119,7 @@ namespace Gravity
 
         public override GameStateSwitch Update(GameTime gameTime)
         {
-            if (ScreenState == ScreenState.FullyOpened)
+            if (ScreenState == ScreenState.Open)
             {
                 m_oMainFrame.Update(gameTime);
                 m_oMainFrame.UpdateInput();

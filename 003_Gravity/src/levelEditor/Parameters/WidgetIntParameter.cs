@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 
 using LorlaRix;
 using LorlaRix.GUI;
-using LorlaRix.Sprites;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

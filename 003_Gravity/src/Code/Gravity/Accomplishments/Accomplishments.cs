@@ -355,7 +355,7 @@ namespace Gravity
                 case AccomplishmentLevel.None:
                     {
                         label.Text = "Locked";
-                        label.ForeColor = Color.TransparentBlack;
+                        label.ForeColor = Color.Transparent;
                         break;
                     }
                 case AccomplishmentLevel.Bronze:

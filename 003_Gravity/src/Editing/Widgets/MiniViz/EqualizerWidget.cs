@@ -3,9 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using LorlaRix;
-using Gravity.GameStructures;
-using Gravity.Gameplay.Items;
-using Gravity.Physics;
 
 
 namespace Gravity.Editing.Widgets.MiniViz

@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using LorlaRix;
 using LorlaRix.GUI;
 using LorlaRix.Graphics;
-using LorlaRix.Serialization;
-using LorlaRix.UI.Elements;
 using Gravity.Editing.Widgets;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -9,26 +9,17 @@ namespace Gravity.Game_Objects
     using Gravity.Editing.Widgets;
     using Gravity.Editing.Widgets.MiniViz;
     using Gravity.Editing.Widgets.Space;
-    using Gravity.Editing.Widgets.Space.WorldEffects;
-    using Gravity.Editing.Widgets.Visualization;
-    using Gravity.Input.InputMapping;
     using Gravity.UI;
     using Gravity.Visualization;
-    using Gravity.Visualization.WidgetBanks;
     using Gravity.Visualization.Visualizers;
-    using Gravity.Visualization.Widgets;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
     using LorlaRix;
-    using LorlaRix.Extended;
     using LorlaRix.GUI;
-    using LorlaRix.Input;
     using LorlaRix.Sensor;
     using LorlaRix.Graphics;
-    using Gravity.Editing.Widgets.Visualization.Widgets;
-    using Gravity.Visualization.Widgets.Sound;
     using Microsoft.Xna.Framework.GamerServices;
 
     public class GravityGame
@@ -250,7 +241,7 @@ namespace Gravity.Game_Objects
                 if (!ms_oFreeComets.Contains(ms_oActiveComets[iIndex]))
                     ms_oFreeComets.Enqueue(ms_oActiveComets[iIndex]);
             }
-            ms_oActiveGravityWells.Clear();
+            ms_oActiveComets.Clear();
             for (int iIndex = ms_oActivePlayerTokens.Count - 1; iIndex >= 0; iIndex--)
             {
                 ms_oActivePlayerTokens[iIndex].Destroy();
@@ -824,7 +815,7 @@ namespace Gravity.Game_Objects
                 ms_oPlayerWells[iIndex].m_oTokenPickupPS.Draw(GameCore.mGameTime);
             }
             ms_oCometPS.Draw(GameCore.mGameTime);
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             for (int i = 0; i < ms_oActiveGravityWells.Count; i++)
             {
                 if (!ms_oActiveGravityWells[i].m_bVoid)
@@ -836,7 +827,7 @@ namespace Gravity.Game_Objects
             ms_oGravityWellExpPS.Draw(GameCore.mGameTime);
             ms_oGravityWellExpPS2.Draw(GameCore.mGameTime);
             ms_oGravityWellMergePS.Draw(GameCore.mGameTime);
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             for (int i = 0; i < ms_oActiveComets.Count; i++)
             {
                 ms_oActiveComets[i].Draw();
@@ -846,7 +837,7 @@ namespace Gravity.Game_Objects
             ms_oCometHitGravityWellPS.Draw(GameCore.mGameTime);
             
             // Draw all the spawned Game Tokens
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             for (int iIndex = 0; iIndex < ms_oActiveGameTokens.Count; iIndex++)
             {
                 ms_oActiveGameTokens[iIndex].Draw();
@@ -854,7 +845,7 @@ namespace Gravity.Game_Objects
             GameCore.mSpriteBatch.End();
 
             // Draw all the gravity wells
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             for (int i = 0; i < ms_oActiveGravityWells.Count; i++)
             {
                 if (ms_oActiveGravityWells[i].m_bVoid)
@@ -865,7 +856,7 @@ namespace Gravity.Game_Objects
             GameCore.mSpriteBatch.End();
 
             // Draw all Active Player Tokens
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.Additive);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             for (int iIndex = 0; iIndex < ms_oActivePlayerTokens.Count; iIndex++)
             {
                 ms_oActivePlayerTokens[iIndex].Draw();
@@ -873,7 +864,7 @@ namespace Gravity.Game_Objects
             GameCore.mSpriteBatch.End();
 
             // Draw all Active Player Wells
-           GameCore.mSpriteBatch.Begin(SpriteBlendMode.Additive);
+           GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
            for (int iIndex = 0; iIndex < ms_oPlayerWells.Count; iIndex++)
             {
                 ms_oPlayerWells[iIndex].Draw();
@@ -908,7 +899,7 @@ namespace Gravity.Game_Objects
         public void DrawUI()
         {
             // Draw player-specific frames
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             for (int nIndex = 0; nIndex < ms_oPlayerWells.Count; nIndex++)
             {
                 ms_oPlayerWells[nIndex].m_oFocusFrame.Draw();
@@ -918,7 +909,7 @@ namespace Gravity.Game_Objects
 
             GameCore.mSpriteBatch.End();
 
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             for (int nIndex = 0; nIndex < m_oPlayerScoreFrames.Count; nIndex++)
             {
                 m_oPlayerScoreFrames[nIndex].Draw();
@@ -927,7 +918,7 @@ namespace Gravity.Game_Objects
             GameCore.mSpriteBatch.End();
 
             // Draw ScoreTexts
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             ms_oScoreTextManager.Draw();
             GameCore.mSpriteBatch.End();
         }
@@ -965,7 +956,7 @@ namespace Gravity.Game_Objects
                     LorlaRix.GameCore.mSpriteBatch.Begin();
                     // Display force direction currently applied to the player well
                     UtilityFunctions.DrawShadowedText(new Vector2(400, 400), 1.0f, ms_oPlayerWells[0].lastforce.ToString(),
-                        LorlaRix.GameCore.mBasicFont, LorlaRix.GUI.TextAlign.CENTER, Color.White);
+                        LorlaRix.GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);
                     LorlaRix.GameCore.mSpriteBatch.End();
 
                 }

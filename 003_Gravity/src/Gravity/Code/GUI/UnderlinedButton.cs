@@ -46,11 +46,9 @@ namespace Gravity
                 Rectangle oDestination = new Rectangle( (int)mTextLastDrawnPosition.X, (int)( mTextLastDrawnPosition.Y + mTextLastDrawnSize.Y + m_nUnderlineOffset ), (int)(mTextLastDrawnSize.X), 3);
 
 
-                GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, Globals.mGradientQuadEffect);
 
                 Globals.mGradientQuadEffect.CurrentTechnique = Globals.mGradientQuadEffect.Techniques[ 0 ];
-                Globals.mGradientQuadEffect.Begin();
-                Globals.mGradientQuadEffect.CurrentTechnique.Passes[ 0 ].Begin();
 
                 Globals.mGradientNumColorsParam.SetValue( 3 );
                 Globals.mGradientColorsParam.SetValue( m_oColors );
@@ -58,9 +56,6 @@ namespace Gravity
                 GameCore.mSpriteBatch.Draw(Control.DefaultTexture, oDestination, Color.White);
 
                 GameCore.mSpriteBatch.End();
-
-                Globals.mGradientQuadEffect.CurrentTechnique.Passes[ 0 ].End();
-                Globals.mGradientQuadEffect.End();
             }
         }
 

@@ -34,7 +34,7 @@ namespace Gravity
         public LoadingContentScreen( Game game )
             : base( 0, 0, GameCore.mFixedDrawingWidth, GameCore.mFixedDrawingHeight, game, null )
         {
-            mScreenBlendMode = SpriteBlendMode.None;
+            mScreenBlendMode = BlendState.Opaque;
 
             // Setup Main Dialog GUI
             GUITemplate oGUItem = GameCore.mContent.Load<GUITemplate>( "GUI Templates\\LoadingContent" );
@@ -121,7 +121,7 @@ namespace Gravity
         #region ProcessMouse
         public override bool ProcessMouse( MouseEvent mouseEvent, MouseButtons mouseButton )
         {
-            if ( mouseEvent == MouseEvent.LeftDown )
+            if ( mouseEvent == MouseEvent.MousePressed )
             {
                 if ( mScreenState != ScreenState.Closing )
                 {
@@ -156,7 +156,7 @@ namespace Gravity
                 }
             }
 
-            if ( mScreenState == ScreenState.Active )
+            if ( mScreenState == ScreenState.Open )
             {
                 if ( bPreloadingDone() == false )
                 {

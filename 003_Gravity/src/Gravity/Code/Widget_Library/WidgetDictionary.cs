@@ -21,7 +21,7 @@ namespace Gravity.Editing.Widgets
         public static bool bInitialized = false;
 
         public static Dictionary<int,IWidgetClassDesc> m_DictionaryByID = new Dictionary<int,IWidgetClassDesc>();
-        public static Dictionary<WidgetCategory, List<IWidgetClassDesc>> m_CategoryDictionary = new Dictionary<WidgetCategory,List<IWidgetClassDesc>>( (int)WidgetCategory.Length );
+        public static Dictionary<WidgetCategory, List<IWidgetClassDesc>> m_CategoryDictionary = new Dictionary<WidgetCategory,List<IWidgetClassDesc>>( (int)WidgetCategory.NumCategories );
 
         public static Dictionary<int, int> m_ActiveWidgetCount = new Dictionary<int, int>();
 
@@ -53,7 +53,7 @@ namespace Gravity.Editing.Widgets
             m_DictionaryByID.Add(SpreadWidget.m_oClassDesc.GetClassID(), SpreadWidget.m_oClassDesc);
             m_DictionaryByID.Add(FlareWidget.m_oClassDesc.GetClassID(), FlareWidget.m_oClassDesc);
             
-            for (int i = 0; i < (int)WidgetCategory.Length;i++)
+            for (int i = 0; i < (int)WidgetCategory.NumCategories;i++)
                 m_CategoryDictionary.Add( (WidgetCategory)i , new List<IWidgetClassDesc>() );
 
             foreach (IWidgetClassDesc widget in m_DictionaryByID.Values)

@@ -37,7 +37,7 @@ namespace Gravity.Screens
         public PlayerSelectScreen(Microsoft.Xna.Framework.Game game)
             : base(0, 0, 1, 1, game, null)
         {
-            mScreenBlendMode = SpriteBlendMode.Additive;
+            mScreenBlendMode = BlendState.Additive;
         }
 
         public override void Activate()
@@ -110,7 +110,7 @@ namespace Gravity.Screens
             m_oMainFrame.BackColor = new Color((byte)0, (byte)0, (byte)0, (byte)200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Corners;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_aoActivePlayerFrames[0] = new Frame(m_oMainTemplate.ConfigDictionary["Player1_Background"].Bounds, m_oMainFrame);
             m_aoActivePlayerFrames[1] = new Frame(m_oMainTemplate.ConfigDictionary["Player2_Background"].Bounds, m_oMainFrame);
@@ -171,7 +171,7 @@ namespace Gravity.Screens
 
         public override void BeginRender()
         {
-            if (mScreenState == ScreenState.Opened && m_oMainFrame.Opacity == 1f)
+            if (mScreenState == ScreenState.Open && m_oMainFrame.Opacity == 1f)
                 return;
 
                 m_oMainFrame.Opacity = mPercentOpened;
@@ -192,7 +192,7 @@ namespace Gravity.Screens
                 }
             }
 
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
             m_oMainFrame.Draw();
 
@@ -215,7 +215,7 @@ namespace Gravity.Screens
 
         public override GameStateSwitch Update(GameTime gameTime)
         {
-            if (ScreenState == ScreenState.Opened)
+            if (ScreenState == ScreenState.Open)
             {
                 m_oMainFrame.Update(gameTime);
                 m_oMainFrame.UpdateInput();

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using LorlaRix.GUI;
 using LorlaRix;
-using Gravity.Editing.Widgets.Environments;
 using System.IO;
 
 namespace Gravity.Editing.Widgets

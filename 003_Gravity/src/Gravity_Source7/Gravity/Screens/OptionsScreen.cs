@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Text;
 using LorlaRix;
-using LorlaRix.Animation;
-using LorlaRix.Texture;
 using LorlaRix.GUI;
 using LorlaRix.Sensor;
 using Microsoft.Xna.Framework;
@@ -31,7 +29,7 @@ namespace Gravity.Screens
             : base(0, 0, 1, 1, game)
         {
             mBounds = new Rectangle(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight);
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         public override void Activate()
@@ -132,7 +130,7 @@ namespace Gravity.Screens
             m_oTrkMusicVolume.AdjacentControls[3] = m_oBtnGameRumble;
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Advanced;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
             base.LoadContent();
         }
 
@@ -140,7 +138,7 @@ namespace Gravity.Screens
         {
             switch (controlEvent)
             {
-                case ControlEvents.Activated:
+                case ControlEvents.Click:
                     if (Globals.mGameConfig != null){
                         Globals.mGameConfig.bInvertColors  = !Globals.mGameConfig.bInvertColors;
                         if (Globals.mGameConfig.bInvertColors){
@@ -150,10 +148,8 @@ namespace Gravity.Screens
                         }
                     }
                     break;
-                case ControlEvents.MouseDown:
-                case ControlEvents.MouseEnter:
-                case ControlEvents.MouseLeave:
-                case ControlEvents.MouseUp:
+                case ControlEvents.Enter:
+                case ControlEvents.Exit:
                     break;
             }
         }
@@ -162,7 +158,7 @@ namespace Gravity.Screens
         {
             switch (controlEvent)
             {
-                case ControlEvents.Activated:
+                case ControlEvents.Click:
                     Globals.SetBorderMode(Globals.GetBorderMode() + 1);
                     switch (Globals.GetBorderMode())
                     {
@@ -177,10 +173,8 @@ namespace Gravity.Screens
                             break;
                     }
                     break;
-                case ControlEvents.MouseDown:
-                case ControlEvents.MouseEnter:
-                case ControlEvents.MouseLeave:
-                case ControlEvents.MouseUp:
+                case ControlEvents.Enter:
+                case ControlEvents.Exit:
                     break;
             }
         }
@@ -189,7 +183,7 @@ namespace Gravity.Screens
         {
             switch (controlEvent)
             {
-                case ControlEvents.Activated:
+                case ControlEvents.Click:
                     if (Globals.mGameConfig != null)
                     {
                         Globals.mGameConfig.mGameRumbleEnabled = !Globals.mGameConfig.mGameRumbleEnabled;
@@ -204,10 +198,8 @@ namespace Gravity.Screens
                         }
                     }
                     break;
-                case ControlEvents.MouseDown:
-                case ControlEvents.MouseEnter:
-                case ControlEvents.MouseLeave:
-                case ControlEvents.MouseUp:
+                case ControlEvents.Enter:
+                case ControlEvents.Exit:
                     break;
             }
         }
@@ -216,7 +208,7 @@ namespace Gravity.Screens
         {
             switch (controlEvent)
             {
-                case ControlEvents.Activated:
+                case ControlEvents.Click:
                     if (Globals.mGameConfig != null)
                     {
                         Globals.mGameConfig.bShowPopUpText = !Globals.mGameConfig.bShowPopUpText;
@@ -230,10 +222,8 @@ namespace Gravity.Screens
                         }
                     }
                     break;
-                case ControlEvents.MouseDown:
-                case ControlEvents.MouseEnter:
-                case ControlEvents.MouseLeave:
-                case ControlEvents.MouseUp:
+                case ControlEvents.Enter:
+                case ControlEvents.Exit:
                     break;
             }
         }
@@ -262,7 +252,7 @@ namespace Gravity.Screens
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();
 

@@ -10,16 +10,8 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Design;
 
 using LorlaRix;
-using LorlaRix.Content;
 using LorlaRix.GUI;
 using LorlaRix.Graphics;
-using LorlaRix.Worlds;
-using LorlaRix.Localization;
-using LorlaRix.Input;
-using LorlaRix.Input.Keyboard;
-using LorlaRix.Input.Mouse;
-using LorlaRix.Input.XInput;
-using LorlaRix.Map.Tiled;
 
 
 namespace Gravity.Game_Objects
@@ -73,7 +65,7 @@ namespace Gravity.Game_Objects
 
         // Point sprites
         private int m_nNumSprites = 0;
-        private bool m_bRenderAsPointSprites = true;
+        private bool m_bRenderAsPointSprites = false;
 
         private int m_nOrphanSpritesStartIndex = 0;
         public int m_nNumOrphanSprites = 0; //Orphan sprites are sprites that are not in any cells
@@ -184,12 +176,12 @@ namespace Gravity.Game_Objects
             m_oEmptyOrphanData.m_fInverseMass = 1f / m_oEmptyOrphanData.m_fMass;
             m_oEmptyOrphanData.m_fOpacity = 0f;
             m_oEmptyOrphanData.m_nLastUpdateFrame = 0;
-            m_oEmptyOrphanData.m_oTargetColor = Color.TransparentBlack;
+            m_oEmptyOrphanData.m_oTargetColor = Color.Transparent;
             m_oEmptyOrphanData.m_oVelocity = Vector2.Zero;
 
             for (int i = m_nOrphanSpritesStartIndex; i < m_aoSpriteData.Length; i++)
             {
-                m_aoSpriteArray[i].Color = Color.TransparentBlack;
+                m_aoSpriteArray[i].Color = Color.Transparent;
                 m_aoSpriteData[i] = m_oEmptyOrphanData;
             }
 
@@ -245,7 +237,7 @@ namespace Gravity.Game_Objects
             m_oPointSpritesTextureOrigin = new Vector2(m_oPointSpritesTexture.Width / 2, m_oPointSpritesTexture.Height / 2);
             m_oPointSpritesEffect.Parameters["SpriteTexture"].SetValue(m_oPointSpritesTexture);
 
-            m_oVertexPosColDecl = new VertexDeclaration(GameCore.GraphicsDevice, VertexPositionColor.VertexElements);
+            m_oVertexPosColDecl = VertexPositionColor.VertexDeclaration;
         }
 
         //////////////////////////
@@ -265,7 +257,7 @@ namespace Gravity.Game_Objects
 
             for (int i = m_nOrphanSpritesStartIndex; i < m_nOrphanSpritesStartIndex + m_nMaxOrphanSprites; i++)
             {
-                SpriteArray[i].Color = Color.TransparentBlack;
+                SpriteArray[i].Color = Color.Transparent;
                 SpriteData[i] = m_oEmptyOrphanData;
                 SpriteData[i].m_bRemoveNow = true;
             }
@@ -577,7 +569,7 @@ namespace Gravity.Game_Objects
                     if (bRemoveSprite == true)
                     {
                         // Remove it, it's faded out
-                        SpriteArray[i].Color = Color.TransparentBlack;
+                        SpriteArray[i].Color = Color.Transparent;
                         SpriteData[i] = m_oEmptyOrphanData;
                         SpriteData[i].m_bRemoveNow = true;
                         nNumOrphansRemoved++;
@@ -670,38 +662,28 @@ namespace Gravity.Game_Objects
             if (m_bRenderAsPointSprites == true)
             {
                 // New way using point sprites
-                GameCore.GraphicsDevice.RenderState.PointSpriteEnable = true;
-                GameCore.GraphicsDevice.RenderState.PointSize = 5f;
-                GameCore.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-                GameCore.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-                GameCore.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-                GameCore.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
-                GameCore.GraphicsDevice.VertexDeclaration = m_oVertexPosColDecl;
+                GameCore.GraphicsDevice.BlendState = BlendState.Additive;
+                GameCore.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
 
                 Matrix worldViewProjection = Matrix.Identity * GameCore.mCamera.View * GameCore.mCamera.Projection;
                 m_oPointSpritesEffect.Parameters["WVPMatrix"].SetValue(worldViewProjection);
                 m_oPointSpritesEffect.Parameters["ParticleSize"].SetValue(mc_fPointSpriteSize * Globals.CurrentSpriteScaling);
 
-                m_oPointSpritesEffect.Begin();
                 foreach (EffectPass pass in m_oPointSpritesEffect.CurrentTechnique.Passes)
                 {
-                    pass.Begin();
+                    pass.Apply();
                     GameCore.GraphicsDevice.DrawUserPrimitives<VertexPositionColor>(PrimitiveType.PointList, m_aoSpriteArray, 0, m_aoSpriteArray.Length);
-                    pass.End();
                 }
-                m_oPointSpritesEffect.End();
 
-                GameCore.GraphicsDevice.RenderState.PointSpriteEnable = false;
-                GameCore.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
-                GameCore.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-                GameCore.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+                GameCore.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+                GameCore.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
             }
             else
             {
                 // This is the archaic way using sprites, which is a hell of a lot slower
                 float fSpriteScaling = mc_fPointSpriteSize * Globals.CurrentSpriteScaling * 0.065f;
 
-                GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                 {
                     for (int i = 0; i < m_aoSpriteArray.Length; i++)
                     {

@@ -50,7 +50,7 @@ namespace Gravity.Screens
             : base(0, 0, 1, 1, game, null)
         {
             mBounds = new Rectangle(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight);
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
         #endregion
 
@@ -135,7 +135,7 @@ namespace Gravity.Screens
             m_oMainFrame.BackColor = new Color((byte)0, (byte)0, (byte)0, (byte)200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Standard;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_oCtrlPlayerIcon = m_oMainFrame.AutoCreateDictionary["PlayerIcon"];
             m_oCtrlPlayerIcon.ControlAnimator = new SlidingControlFader(25, 0.25f);
@@ -196,20 +196,20 @@ namespace Gravity.Screens
 
         public override void BeginRender()
         {
-            if (ScreenState == ScreenState.On && m_oMainFrame.Opacity == 1.0f)
+            if (ScreenState == ScreenState.Open && m_oMainFrame.Opacity == 1.0f)
                 return;
 
-            m_oMainFrame.Opacity = PercentOpened;
+            m_oMainFrame.Opacity = mPercentOpened;
 
             for (int i = 0; i < m_oMainFrame.Controls.Count; ++i)
             {
-                m_oMainFrame.Controls[i].Opacity = PercentOpened;
+                m_oMainFrame.Controls[i].Opacity = mPercentOpened;
             }
         }
 
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();
 
@@ -310,7 +310,7 @@ namespace Gravity.Screens
         #region Update Methods
         public override GameStateSwitch Update(GameTime gameTime)
         {
-            if (ScreenState == ScreenState.On)
+            if (ScreenState == ScreenState.Open)
             {
                 m_oMainFrame.Update(gameTime);
                 m_oMainFrame.UpdateInput();

@@ -104,7 +104,7 @@ namespace Gravity.Editing.Widgets.Misc
             mNumVertices = numVerticies;
             mNumPrimitives = numPrimitives;
             mNumIndices = numIndicies;
-            mBytesPerVertex = VertexPositionColorTexture.SizeInBytes;
+            mBytesPerVertex = VertexPositionColorTexture.VertexDeclaration.VertexStride;
 
             //Initialize vertex and index arrays
             mIndicies = new short[mNumIndices];
@@ -114,7 +114,7 @@ namespace Gravity.Editing.Widgets.Misc
             {
                 mVerticies[i] = new VertexPositionColorTexture(
                     UtilityFunctions.Vector2ToVector3(Vector2.Zero),
-                    Color.TransparentBlack,
+                    Color.Transparent,
                     new Vector2(0, 0)  //u,v tex coords
                     );
             }
@@ -165,11 +165,11 @@ namespace Gravity.Editing.Widgets.Misc
                 j++;
             }
 
-            mVertexDeclaration = new VertexDeclaration(GameCore.GraphicsDevice, VertexPositionColorTexture.VertexElements);
-            mVertexBuffer = new VertexBuffer(GameCore.mGraphics.GraphicsDevice, mNumVertices * mBytesPerVertex, BufferUsage.None);
+            mVertexDeclaration = VertexPositionColorTexture.VertexDeclaration;
+            mVertexBuffer = new VertexBuffer(GameCore.mGraphics.GraphicsDevice, mVertexDeclaration, mNumVertices, BufferUsage.None);
             mVertexBuffer.SetData(mVerticies);
 
-            mIndexBuffer = new IndexBuffer(GameCore.mGraphics.GraphicsDevice, mNumIndices * 2, BufferUsage.None, IndexElementSize.SixteenBits);
+            mIndexBuffer = new IndexBuffer(GameCore.mGraphics.GraphicsDevice, IndexElementSize.SixteenBits, mNumIndices, BufferUsage.None);
             mIndexBuffer.SetData(mIndicies);
         }
 
@@ -332,15 +332,10 @@ namespace Gravity.Editing.Widgets.Misc
 
         public override void Draw()
         {
-            GameCore.GraphicsDevice.RenderState.CullMode = CullMode.None;
+            GameCore.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
-            GameCore.mGraphics.GraphicsDevice.Vertices[0].SetSource(
-                mVertexBuffer, 
-                0, 
-                mBytesPerVertex
-            );
+            GameCore.mGraphics.GraphicsDevice.SetVertexBuffer(mVertexBuffer);
 
-            GameCore.mGraphics.GraphicsDevice.VertexDeclaration = mVertexDeclaration;
             GameCore.mGraphics.GraphicsDevice.Indices = mIndexBuffer;
 
             Effect effect = WidgetResources.PolygonEffect;
@@ -349,21 +344,15 @@ namespace Gravity.Editing.Widgets.Misc
             effect.Parameters["projection"].SetValue(GameCore.mCamera.Projection);
             effect.Parameters["sourceTexture"].SetValue(WidgetResources.WhipTexture);
 
-            effect.Begin(SaveStateMode.SaveState);
-
             for (var pass = 0; pass < effect.CurrentTechnique.Passes.Count; ++pass)
             {
-                effect.CurrentTechnique.Passes[pass].Begin();
+                effect.CurrentTechnique.Passes[pass].Apply();
 
                 GameCore.mGraphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
-                  0, 0, mNumVertices, 0, mNumPrimitives);
-
-                effect.CurrentTechnique.Passes[pass].End();
+                  0, 0, mNumPrimitives);
             }
 
-            effect.End();
-
-            GameCore.mGraphics.GraphicsDevice.Vertices[0].SetSource(null, 0, 0);
+            GameCore.mGraphics.GraphicsDevice.SetVertexBuffer(null);
         }
 
         public override void Update(GameTime gameTime)

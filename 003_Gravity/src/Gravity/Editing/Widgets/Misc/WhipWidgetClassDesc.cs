@@ -39,7 +39,7 @@ namespace Gravity.Editing.Widgets.Misc
             return 3;
         }
 
-        public override Gravity.Editing.WidgetCategory Category
+        public override WidgetCategory Category
         {
             get
             {

@@ -809,7 +809,7 @@ namespace Gravity.Editing.Widgets
                     }
                     if (oParams[i] is WidgetColorParameter)
                     {
-                        (oParams[i] as WidgetColorParameter).m_Value = new Microsoft.Xna.Framework.Graphics.Color(
+                        (oParams[i] as WidgetColorParameter).m_Value = new Microsoft.Xna.Framework.Color(
                             packetReader.ReadByte(),
                             packetReader.ReadByte(),
                             packetReader.ReadByte(),
@@ -822,9 +822,9 @@ namespace Gravity.Editing.Widgets
                 for (int i = 0; i < oSlots.Count; i++)
                 {
                     oSlots[i].m_LoadTimeControllerIndex = packetReader.ReadInt32();
-                    if (oSlots[i] is ColorControllerSlot)
+                    if (oSlots[i] is ColorControllerSlot && oSlots[i].m_LoadTimeControllerIndex == -1)
                     {
-                         (oSlots[i] as ColorControllerSlot).ColorValue = new Microsoft.Xna.Framework.Graphics.Color (
+                         (oSlots[i] as ColorControllerSlot).ColorValue = new Microsoft.Xna.Framework.Color (
                                 packetReader.ReadByte(),
                                 packetReader.ReadByte(),
                                 packetReader.ReadByte(),

@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Media;
 using LorlaRix;
 using LorlaRix.Graphics;
 using LorlaRix.GUI;
-using LorlaRix.Particles;
 #endregion
 namespace Gravity.Editing.Widgets.Space
 {

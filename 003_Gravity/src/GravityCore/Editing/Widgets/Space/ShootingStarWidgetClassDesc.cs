@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using LorlaRix;
 using LorlaRix.Graphics;
 using LorlaRix.GUI;
-using Gravity.Editing.WidgetArmies;
 using Gravity.Game_Objects;
 
 namespace Gravity.Editing.Widgets.Space

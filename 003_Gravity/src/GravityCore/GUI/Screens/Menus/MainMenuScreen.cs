@@ -69,11 +69,11 @@ namespace Gravity
  			mBounds = new Rectangle(mc_oNormalTopLeftFreestyle.X, mc_oNormalTopLeftFreestyle.Y, mc_nWidthFreestyle, mc_nHeightFreestyle);
 
 			m_oMainFrame = new Frame(Bounds.Left, Bounds.Top, mc_nWidthFreestyle, mc_nHeightFreestyle);
-			mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+			mScreenBlendMode = BlendState.NonPremultiplied;
 			m_oMainFrame.BackColor = new Color(0, 0, 0, 200);
 			m_oMainFrame.DrawBorder = true;
 			m_oMainFrame.BorderSize = mc_nBorder;
-			m_oMainFrame.BorderStyle = BorderRenderStyle.Recessed;
+			m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
 
 			m_oCtrlTitleImage = new Control(mc_nBorder, mc_nBorder, m_oMainFrame.Bounds.Width - 20, 128, m_oMainFrame);
@@ -168,7 +168,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					mNextState = GravityGameStateSwitch.AccomplishmentsScreen;
 					Close();
 					break;
@@ -179,7 +179,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					mNextState = GravityGameStateSwitch.OptionsScreen;
 					Close();
 					break;
@@ -190,7 +190,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					if (Globals.GameStarted)
 					{
 						mNewGamePrompt.Show("New Game?", "\tThere is a game currently in progress.  If you start a new game now, all progress will be lost.  Are you sure you want to start a new game?");
@@ -216,7 +216,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					try
 					{
 						var oFriends = SignedInGamer.SignedInGamers[m_oMainFrame.LastInputIndex].GetFriends();
@@ -295,7 +295,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 
 					bool bUserCanPurchase = false;
 					// Loop through all four signed in gamers
@@ -327,7 +327,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					mNextState = GravityGameStateSwitch.Credits;
 					Close();
 					break;
@@ -338,12 +338,9 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
-				case ControlEvents.DoubleClicked:
-				case ControlEvents.GotFocus:
-				case ControlEvents.LostFocus:
-				case ControlEvents.MouseDown:
-				case ControlEvents.MouseUp:
+				case ControlEvents.Click:
+				case ControlEvents.Enter:
+				case ControlEvents.Exit:
 					break;
 			}
 		}
@@ -352,12 +349,9 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
-				case ControlEvents.DoubleClicked:
-				case ControlEvents.GotFocus:
-				case ControlEvents.LostFocus:
-				case ControlEvents.MouseDown:
-				case ControlEvents.MouseUp:
+				case ControlEvents.Click:
+				case ControlEvents.Enter:
+				case ControlEvents.Exit:
 					break;
 			}
 		}
@@ -366,7 +360,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					if (Globals.mGameConfig != null)
 					{
 						Globals.mGameConfig.mUIRumbleEnabled = SensorXNAGamePad.VibrationEnabled = !SensorXNAGamePad.VibrationEnabled;
@@ -379,7 +373,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					GravityCore.Instance.mHowToPlayScreen.mFutureGameState = GravityGameStateSwitch.MainMenu;
 					mNextState = GravityGameStateSwitch.Controls;
 					Close();
@@ -391,7 +385,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					mNextState = GravityGameStateSwitch.HighScoresScreen;
 					Close();
 					break;
@@ -402,7 +396,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					mNextState = GravityGameStateSwitch.Visualizer;
 					Close();
 					break;
@@ -413,7 +407,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					mNextState = GravityGameStateSwitch.SelectingMediaSource;
 					Close();
 					break;
@@ -424,7 +418,7 @@ namespace Gravity
 		{
 			switch (controlEvent)
 			{
-				case ControlEvents.Clicked:
+				case ControlEvents.Click:
 					if (Globals.GameStarted)
 					{
 						mExitGamePrompt.Show("Quit G!?", "\tThere is a game currently in progress.  If you quit now, all progress will be lost.  Are you sure you want to quit G!?");
@@ -474,7 +468,7 @@ namespace Gravity
 
 		public override void Render()
 		{
-			GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+			GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 			m_oMainFrame.Draw();
 			GameCore.mSpriteBatch.End();
 

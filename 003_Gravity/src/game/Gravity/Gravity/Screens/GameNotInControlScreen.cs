@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using LorlaRix;
-using LorlaRix.Animation;
-using LorlaRix.Helpers;
 using LorlaRix.Sensor;
 using LorlaRix.GUI;
 using System.Runtime.CompilerServices;
@@ -58,7 +56,7 @@ namespace Gravity
         public GameNotInControlScreen(Game game)
             : base(mc_oNormalTopLeft.X, mc_oNormalTopLeft.Y, mc_nWidth, mc_nHeight, game, null)
         {
-            mScreenBlendMode = SpriteBlendMode.AlphaBlend;
+            mScreenBlendMode = BlendState.NonPremultiplied;
         }
 
         //=======================================================================
@@ -78,7 +76,7 @@ namespace Gravity
             m_oMainFrame.BackColor = new Color(0, 0, 0, 200);
             m_oMainFrame.DrawBorder = true;
             m_oMainFrame.BorderSize = 10;
-            m_oMainFrame.BorderStyle = BorderRenderStyle.Outward;
+            m_oMainFrame.BorderStyle = BorderRenderStyle.Texture;
 
             m_oLblTitle = new Label(10, 10, m_oMainFrame.Bounds.Width - 20, 25, m_oMainFrame);
             m_oLblTitle.Font = Globals.mGameFontTitle;
@@ -86,7 +84,7 @@ namespace Gravity
 
             m_oLblInfoText = new Label(m_oLblTitle.Left, m_oLblTitle.Bottom + 8 - 15, m_oMainFrame.Bounds.Width - 20, 200, m_oMainFrame);
             m_oLblInfoText.Font = GameCore.mBasicFont;
-            m_oLblInfoText.NewLineMode = NewLineMode.AutoSpaceBreak;
+            m_oLblInfoText.NewLineMode = NewLineMode.Auto;
             m_oLblInfoText.TextAlign = TextAlign.Left;
             m_oLblInfoText.TextScale = 0.75f;
             m_oLblInfoText.Text = "\t" + Strings.GameNotInControlDesc;
@@ -97,7 +95,7 @@ namespace Gravity
             m_oLblBackText.Text = Strings.DialogAccept;
 
             m_oCtrlBackIcon = new Control(m_oLblBackText.Left - 32 - 5, m_oLblBackText.Top, 32, 32, m_oMainFrame);
-            m_oCtrlBackIcon.BackColor = Microsoft.Xna.Framework.Graphics.Color.White;
+            m_oCtrlBackIcon.BackColor = Microsoft.Xna.Framework.Color.White;
             m_oCtrlBackIcon.BackTexture = Globals.mButtonATexture;
 
             base.LoadContent();
@@ -110,7 +108,7 @@ namespace Gravity
         //*******************************************************************************
         public override void BeginRender()
         {
-            if ((mScreenState == ScreenState.Active) &&
+            if ((mScreenState == ScreenState.Open) &&
                 (m_oMainFrame.Opacity == 1.0f))
                 return;
 
@@ -124,7 +122,7 @@ namespace Gravity
         //*******************************************************************************
         public override void Render()
         {
-            GameCore.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Draw back sprite
             m_oMainFrame.Draw();
@@ -162,7 +160,7 @@ namespace Gravity
         /// <returns>Switch for state to change to</returns>
         public override GameStateSwitch Update(GameTime gameTime)
         {
-            if (ScreenState == ScreenState.Active)
+            if (ScreenState == ScreenState.Open)
             {
                 m_oMainFrame.Update(gameTime);
                 m_oMainFrame.UpdateInput();

@@ -31,7 +31,7 @@ namespace Gravity.UI
 
             BackTexture = GameCore.mContent.Load<Texture2D>("Textures\\GeometryTheme\\Circle1");
             DrawBorder = false;
-            BorderStyle = BorderRenderStyle.NoDarken;
+            BorderStyle = BorderRenderStyle.None;
 
             BorderSize = 10;
 

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using LorlaRix;
-using Gravity.GameStructures;
-using Gravity.Gameplay.Items;
-using Gravity.Physics;
 
 namespace Gravity.Editing.Widgets.Space
     {
@@ -405,7 +402,7 @@ namespace Gravity.Editing.Widgets.Space
             public override void Draw()
             {
                 base.Draw();
-                GameCore.mSpriteBatch.Begin(SpriteBlendMode.Additive);
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                 for (int i = 0; i < mc_nNumStars; i++)
                 {
                     GameCore.mSpriteBatch.Draw(WidgetResources.StarTexture, m_aoStarLocation[i],

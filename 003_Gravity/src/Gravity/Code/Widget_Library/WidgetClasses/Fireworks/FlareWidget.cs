@@ -24,18 +24,18 @@ namespace Gravity.Editing.Widgets.Fireworks
             m_oParticleSizeParam.m_Maximum = 2.0f;
             m_oParticleSizeParam.m_Value = 1.0f;
 
-            m_oParticleColorSlot1 = new ColorControllerSlot(0.5f, 1.0f, 2.0f, TriggerDepreciationRate: 0.05f, DepreciationDelay: 0.5f); 
+            m_oParticleColorSlot1 = new ColorControllerSlot(0.5f, 1.0f, 2.0f, 0.05f, 0.5f); 
             m_oParticleColorSlot1.m_Name = "Color 1";
             m_oParticleColorSlot1.ColorValue = Color.Gold;
 
-            m_oParticleColorSlot2 = new ColorControllerSlot(0.5f, 1.0f, 2.0f, TriggerDepreciationRate: 0.05f, DepreciationDelay: 0.5f); 
+            m_oParticleColorSlot2 = new ColorControllerSlot(0.5f, 1.0f, 2.0f, 0.05f, 0.5f); 
             m_oParticleColorSlot2.m_Name = "Color 2";
             m_oParticleColorSlot2.ColorValue = Color.White;
 
             m_oExplosionParticleSystem = WidgetResources.FWFlareExplosionParticleSystem.Clone();
             m_oTrailParticleSystem = WidgetResources.FWFlareTrailParticleSystem.Clone();
             
-            m_oTriggerSlot = new TriggerControllerSlot(0.5f, 1.0f, 4.0f, TriggerDepreciationRate: 0.05f, TriggerMinimumTime: mc_fMinSpawnDelay, DepreciationDelay: mc_fBaseSpawnDelay, TriggerMaximumTime: mc_fMaxSpawnDelay); 
+            m_oTriggerSlot = new TriggerControllerSlot(0.5f, 1.0f, 4.0f, 0.05f, mc_fMinSpawnDelay, mc_fBaseSpawnDelay, mc_fMaxSpawnDelay); 
             m_oTriggerSlot.m_Name = "Launch";
 
             for ( int i = 0; i < mc_nMaxRockets; i++ )
@@ -315,7 +315,7 @@ namespace Gravity.Editing.Widgets.Fireworks
         public override string Description { get { return "A firework that shoots up a flare from the bottom of the screen and explodes into smaller flares."; } }
         public override IWidget Create() { return new FlareWidget(); }
         public override Texture2D GetIcon() { return WidgetResources.icon_FlareRocket; }
-        public override int GetClassID() { return (int)WidgetClassID.FLARE_WIDGET; }
+        public override int GetClassID() { return (int)WidgetClassID.FWFlare; }
         public override int GetClassVersion() { return 4; }
         public override WidgetCategory Category { get { return WidgetCategory.Fireworks; } }
 

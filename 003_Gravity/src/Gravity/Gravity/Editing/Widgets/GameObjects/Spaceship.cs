@@ -307,7 +307,7 @@ namespace Gravity.Editing.Widgets.GameObjects
                 m_oTrailSystem1.Thrust = m_oTrailSystem2.Thrust = new FloatRange(WidgetResources.SpaceshipTrailParticleSystem.Thrust.Min * ObjectScale,
                                                                                  WidgetResources.SpaceshipTrailParticleSystem.Thrust.Max * ObjectScale);
 
-                m_oTrailSystem1.MinColor = m_oTrailSystem1.MaxColor = m_oTrailSystem2.MinColor = m_oTrailSystem2.MaxColor = new Microsoft.Xna.Framework.Graphics.Color(mColor.Value);
+                m_oTrailSystem1.MinColor = m_oTrailSystem1.MaxColor = m_oTrailSystem2.MinColor = m_oTrailSystem2.MaxColor = new Microsoft.Xna.Framework.Color(mColor.Value);
 
                 m_oTrailSystem1.AddParticles(vecLeftTrailPosition);
                 m_oTrailSystem2.AddParticles(vecRightTrailPosition);

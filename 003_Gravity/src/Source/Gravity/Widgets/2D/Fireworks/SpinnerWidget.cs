@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 
 using LorlaRix;
 using LorlaRix.Graphics;
-using LorlaRix.Sound;
 using LorlaRix.Utility_Classes;
 
 namespace Gravity.Editing.Widgets.Fireworks

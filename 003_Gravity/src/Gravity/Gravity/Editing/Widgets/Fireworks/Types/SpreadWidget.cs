@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using LorlaRix;
 using LorlaRix.Graphics;
 using LorlaRix.Sensor;
-using LorlaRix.Overlay;
 
 namespace Gravity.Editing.Widgets.Fireworks
 {
