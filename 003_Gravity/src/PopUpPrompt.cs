@@ -166,7 +166,7 @@ namespace Gravity
         {
             if (m_bVisible)
             {
-                LorlaRix.GameCore.mSpriteBatch.Begin();
+                LorlaRix.GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 m_oMainFrame.Draw();
                 LorlaRix.GameCore.mSpriteBatch.End();
             }

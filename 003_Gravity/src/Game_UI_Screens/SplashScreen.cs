@@ -44,7 +44,7 @@ namespace Gravity
             GameCore.mGraphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Graphics.ClearOptions.Target, Color.Black,
                 1.0f, 0);
 
-            GameCore.mSpriteBatch.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             GameCore.mSpriteBatch.Draw(mLogoTexture, new Vector2(GameCore.mFixedDrawingWidth / 2 - mLogoTexture.Width / 2, 
                 GameCore.mFixedDrawingHeight / 2 - mLogoTexture.Height / 2), Color.White);

@@ -831,7 +831,7 @@ namespace Gravity
         //Just draw a message saying loading is in progress, until something is rendered
         GameCore.mGraphics.GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1.0f, 0);
 
-        GameCore.mSpriteBatch.Begin();
+        GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
         vTextSize = GameCore.mBasicFont.MeasureString(Strings.GameLoading + "...");
         GameCore.mSpriteBatch.DrawString(GameCore.mBasicFont, Strings.GameLoading + "...",
@@ -885,7 +885,7 @@ namespace Gravity
           }
           GameCore.mGraphics.GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1.0f, 0);
 
-          GameCore.mSpriteBatch.Begin();
+          GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
           Vector2 vTextSize = GameCore.mBasicFont.MeasureString(Strings.GameLoading + "...");
           GameCore.mSpriteBatch.DrawString(GameCore.mBasicFont, stringToDraw,
@@ -924,7 +924,7 @@ namespace Gravity
       float fFPSOffset = 120.0f;
       if (ms_bDrawFPS)
       {
-        GameCore.mSpriteBatch.Begin();
+        GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
         UtilityFunctions.DrawShadowedText(new Vector2(60.0f, 60.0f + fFPSOffset), 1.0f, FPS.ToString() + " FPS", GameCore.mBasicFont, TextAlign.Left, Color.Orange);
 

@@ -266,7 +266,7 @@ namespace Gravity.Editing.Widgets.MiniViz
             {
                 // No borders mode - just draw a white rectangle that approximates the shape of the viz
                 
-                GameCore.mSpriteBatch.Begin();
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 GameCore.mSpriteBatch.Draw(Globals.mWhiteTexture,
                     GameCore.mCamera.WorldToScreenLocation(m_ScreenPosition.Vec2ToVec3()),

@@ -459,7 +459,7 @@ namespace Gravity.Game_Objects
 
 		public void DrawDebug()
 		{
-			GameCore.mSpriteBatch.Begin();
+			GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
 			UtilityFunctions.DrawShadowedText(new Vector2(800, 75), 1.0f, "Time = " + this.m_fTotalGameTime.ToString() + " -- Timer Mod = " + this.m_fGlobalTimerModifier.ToString(), GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);
 

@@ -785,7 +785,7 @@ namespace Gravity
 
             if (m_bRenderDebugVisualizer)
             {
-                GameCore.mSpriteBatch.Begin();
+                GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 for (int i = 0; i < m_oVisualizationData.Frequencies.Count; i++)
                 {
@@ -832,7 +832,7 @@ namespace Gravity
         public void RenderUI()
         {
             m_oGravityGame.DrawUI();
-            GameCore.mSpriteBatch.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             RollingMenu.RenderBackSurface();
             m_oMainFrame.Draw();

@@ -953,7 +953,7 @@ namespace Gravity.Game_Objects
                     LorlaRix.UtilityFunctions.Draw2dCircle(UtilityFunctions.Vec3ToVec2(ms_oPlayerWells[0].mPosition),
                        ms_oPlayerWells[0].CurrentCollisionDistance, 2.0f, Color.Yellow, 4 * 8);
 
-                    LorlaRix.GameCore.mSpriteBatch.Begin();
+                    LorlaRix.GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     // Display force direction currently applied to the player well
                     UtilityFunctions.DrawShadowedText(new Vector2(400, 400), 1.0f, ms_oPlayerWells[0].lastforce.ToString(),
                         LorlaRix.GameCore.mBasicFont, LorlaRix.GUI.TextAlign.Center, Color.White);

@@ -108,7 +108,7 @@ namespace Gravity
         public override void Render()
         {
             GameCore.mGraphics.GraphicsDevice.Clear( ClearOptions.Target, Color.Black, 1f, 0 );
-            GameCore.mSpriteBatch.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_oMainFrame.Draw();
 

@@ -274,7 +274,7 @@ namespace Gravity.Editing.Widgets.GameObjects
         {
             base.Draw();
 
-            GameCore.mSpriteBatch.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             for (int i = 0; i < mc_nMaxSpaceships; i++)
             {

@@ -732,7 +732,7 @@ namespace Gravity.Game_Objects
 
             GameCore.mLineManager.Draw(m_oDebugLines, fLineWidth, oLineColor, "Glow");
 
-            GameCore.mSpriteBatch.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             UtilityFunctions.DrawShadowedText(new Vector2(60f, 300f), 1f, m_nNumOrphanSprites.ToString(), GameCore.mBasicFont, TextAlign.Left, (Globals.UseThreads == true ? new Color(0, 255, 0) : Color.Red));
             GameCore.mSpriteBatch.End();
         }
@@ -745,7 +745,7 @@ namespace Gravity.Game_Objects
 
         public void DrawDebugWithQuads(float fLineWidth)
         {
-            GameCore.mSpriteBatch.Begin();
+            GameCore.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             for (int i = 0; i <= m_nGridWidth; i++)
             {
