@@ -1,0 +1,30 @@
+using System.IO;
+using Gravity;
+using LorlaRix;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace IrisFreestyle.Tests
+{
+    [Collection("Program")]
+    public class ProgramStartTests
+    {
+        private readonly ProgramFixture m_oFixture;
+
+        public ProgramStartTests(ProgramFixture oFixture)
+        {
+            m_oFixture = oFixture;
+        }
+
+        [Fact]
+        public void Start_LoadsAllContentAndOpensTheMainMenuOverTheVisualizer()
+        {
+            Assert.True(m_oFixture.MainMenuShown);
+            foreach (BaseContentPreLoader oPreLoader in GravityCore.msPreLoaders)
+                Assert.Empty(oPreLoader.ContentStack);
+            Assert.NotNull(Globals.mGameConfig);
+            Assert.NotNull(GravityCore.ms_oMainStorageDevice);
+            Assert.Equal("Tester", m_oFixture.Core.m_oSignedInGamers[0].Gamertag);
+        }
+    }
+}
