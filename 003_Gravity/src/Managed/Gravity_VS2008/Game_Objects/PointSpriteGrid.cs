@@ -292,10 +292,10 @@ namespace Gravity.Game_Objects
 
         public static void StopOrphanThreads()
         {
-            ms_oUpdateOrphanThread1.Abort();
-            ms_oUpdateOrphanThread2.Abort();
-
             ms_bThreadsStarted = false;
+
+            ms_oUpdateOrphanThread1.Join();
+            ms_oUpdateOrphanThread2.Join();
         }
 
         #endregion
@@ -309,9 +309,9 @@ namespace Gravity.Game_Objects
         {
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 5 });
             Thread.CurrentThread.IsBackground = false;
-            while (true)
+            while (ms_bThreadsStarted)
             {
-                while (ms_bUpdateOrphanThreadRunning1 == false)
+                while (ms_bUpdateOrphanThreadRunning1 == false && ms_bThreadsStarted)
                     Thread.Sleep(1);
 
                 int nStartIndex = 0;
@@ -337,9 +337,9 @@ namespace Gravity.Game_Objects
         {
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 3 });
             Thread.CurrentThread.IsBackground = false;
-            while (true)
+            while (ms_bThreadsStarted)
             {
-                while (ms_bUpdateOrphanThreadRunning2 == false)
+                while (ms_bUpdateOrphanThreadRunning2 == false && ms_bThreadsStarted)
                     Thread.Sleep(1);
 
                 int nStartIndex = (ms_oStaticGrid.m_nMaxOrphanSprites / 2) + 1;
