@@ -108,19 +108,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             return (GamerProfile)CompletedResult.GetValue(result);
         }
-
-        public override string ToString()
-        {
-            return m_szGamertag;
-        }
-
-        internal void DisposeProfile()
-        {
-            if (m_oProfile != null)
-            {
-                m_oProfile.DisposePicture();
-            }
-        }
     }
 
     /// <summary>A gamer signed in on this machine.</summary>
@@ -161,15 +148,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             if (oHandler != null)
             {
                 oHandler(null, new SignedInEventArgs(oGamer));
-            }
-        }
-
-        internal static void RaiseSignedOut(SignedInGamer oGamer)
-        {
-            EventHandler<SignedOutEventArgs> oHandler = SignedOut;
-            if (oHandler != null)
-            {
-                oHandler(null, new SignedOutEventArgs(oGamer));
             }
         }
     }
@@ -235,15 +213,6 @@ namespace Microsoft.Xna.Framework.GamerServices
                     }
                 }
                 return m_oGamerPicture;
-            }
-        }
-
-        internal void DisposePicture()
-        {
-            if (m_oGamerPicture != null)
-            {
-                m_oGamerPicture.Dispose();
-                m_oGamerPicture = null;
             }
         }
     }
@@ -326,7 +295,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     /// <summary>
     /// Starts the gamer services: when it starts (Initialize, or else its first Update) one local gamer is
-    /// signed in on PlayerIndex.One and SignedInGamer.SignedIn is raised. Disposing it signs that gamer out.
+    /// signed in on PlayerIndex.One and SignedInGamer.SignedIn is raised.
     /// </summary>
     public class GamerServicesComponent : GameComponent
     {
@@ -350,19 +319,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             Start();
             base.Update(gameTime);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && m_oSignedInGamer != null)
-            {
-                SignedInGamer oGamer = m_oSignedInGamer;
-                m_oSignedInGamer = null;
-                Gamer.SignedInGamers.m_oList.Remove(oGamer);
-                SignedInGamer.RaiseSignedOut(oGamer);
-                oGamer.DisposeProfile();
-            }
-            base.Dispose(disposing);
         }
 
         private void Start()
