@@ -131,7 +131,7 @@ namespace Gravity
                     m_oLblPreviousDiffGhost.Text = m_oLblPreviousDiff.Text;
                     m_oLblPreviousDiffGhost.ForeColor = m_oLblPreviousDiff.ForeColor;
                     (m_oLblPreviousDiffGhost.ControlAnimator as ControlFader).FadeOut();
-                    m_oLblPreviousDiff.Text = "Hard";
+                    m_oLblPreviousDiff.Text = "Epic";
                     m_oLblPreviousDiff.ForeColor = new Color((byte)255, (byte)150, (byte)50);
                     (m_oLblPreviousDiff.ControlAnimator as ControlFader).FadeIn();
 

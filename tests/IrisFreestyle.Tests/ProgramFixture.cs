@@ -77,6 +77,15 @@ namespace IrisFreestyle.Tests
             Program.RunOneFrame();
         }
 
+        /// <summary>Holds the keys down for some seconds of frames and lets go, as a player holding keys.</summary>
+        public void Hold(double fSeconds, params Keys[] aeKeys)
+        {
+            ms_oSetKeys.Invoke(null, new object[] { new List<Keys>(aeKeys) });
+            RunFor(fSeconds);
+            ms_oSetKeys.Invoke(null, new object[] { new List<Keys>() });
+            Program.RunOneFrame();
+        }
+
         public void Dispose()
         {
             Program.Dispose();

@@ -1113,6 +1113,10 @@ namespace Gravity
                     }
                 }
             }
+            else if (SensorXNAGamePad.WasYJustPressed().HasValue || SensorXNAKeyboard.WasKeyJustPressed(Keys.OemTilde))
+            {
+                SetActiveMenu(ms_oMediaMenu);
+            }
 
             UpdateUIInput();
         }
