@@ -26,5 +26,12 @@ namespace IrisFreestyle.Tests
             Assert.NotNull(GravityCore.ms_oMainStorageDevice);
             Assert.Equal("Tester", m_oFixture.Core.m_oSignedInGamers[0].Gamertag);
         }
+
+        [Fact]
+        public void Start_HostsTheVisualizerSharingSessionAfterEightSeconds()
+        {
+            Assert.True(m_oFixture.RunUntil(() => NetworkManager.ms_oNetworkingThread != null, 20));
+            Assert.True(NetworkManager.ms_oNetworkingThread.IsAlive);
+        }
     }
 }
