@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework.Media
 {
-    public sealed class SongCollection
+    public class MediaCollection<T>
     {
-        private readonly List<Song> m_oItems;
+        private readonly List<T> m_oItems;
 
-        internal SongCollection(List<Song> oItems)
+        internal MediaCollection(List<T> oItems)
         {
             m_oItems = oItems;
         }
@@ -18,89 +18,34 @@ namespace Microsoft.Xna.Framework.Media
             get { return m_oItems.Count; }
         }
 
-        public Song this[int nIndex]
+        public T this[int nIndex]
         {
             get { return m_oItems[nIndex]; }
         }
     }
 
-    public sealed class AlbumCollection
+    public sealed class SongCollection : MediaCollection<Song>
     {
-        private readonly List<Album> m_oItems;
-
-        internal AlbumCollection(List<Album> oItems)
-        {
-            m_oItems = oItems;
-        }
-
-        public int Count
-        {
-            get { return m_oItems.Count; }
-        }
-
-        public Album this[int nIndex]
-        {
-            get { return m_oItems[nIndex]; }
-        }
+        internal SongCollection(List<Song> oItems) : base(oItems) { }
     }
 
-    public sealed class ArtistCollection
+    public sealed class AlbumCollection : MediaCollection<Album>
     {
-        private readonly List<Artist> m_oItems;
-
-        internal ArtistCollection(List<Artist> oItems)
-        {
-            m_oItems = oItems;
-        }
-
-        public int Count
-        {
-            get { return m_oItems.Count; }
-        }
-
-        public Artist this[int nIndex]
-        {
-            get { return m_oItems[nIndex]; }
-        }
+        internal AlbumCollection(List<Album> oItems) : base(oItems) { }
     }
 
-    public sealed class GenreCollection
+    public sealed class ArtistCollection : MediaCollection<Artist>
     {
-        private readonly List<Genre> m_oItems;
-
-        internal GenreCollection(List<Genre> oItems)
-        {
-            m_oItems = oItems;
-        }
-
-        public int Count
-        {
-            get { return m_oItems.Count; }
-        }
-
-        public Genre this[int nIndex]
-        {
-            get { return m_oItems[nIndex]; }
-        }
+        internal ArtistCollection(List<Artist> oItems) : base(oItems) { }
     }
 
-    public sealed class PlaylistCollection
+    public sealed class GenreCollection : MediaCollection<Genre>
     {
-        private readonly List<Playlist> m_oItems;
+        internal GenreCollection(List<Genre> oItems) : base(oItems) { }
+    }
 
-        internal PlaylistCollection(List<Playlist> oItems)
-        {
-            m_oItems = oItems;
-        }
-
-        public int Count
-        {
-            get { return m_oItems.Count; }
-        }
-
-        public Playlist this[int nIndex]
-        {
-            get { return m_oItems[nIndex]; }
-        }
+    public sealed class PlaylistCollection : MediaCollection<Playlist>
+    {
+        internal PlaylistCollection(List<Playlist> oItems) : base(oItems) { }
     }
 }
