@@ -634,7 +634,25 @@ namespace LorlaRix
 			{
 				if (fUbt == 0f && fUat10 == 0f)
 				{
-					return true;
+					// Collinear, check whether the segments overlap along line 1
+					Vector2 vDir = oLine1end - oLine1begin;
+					float fLen2 = vDir.LengthSquared();
+					if (fLen2 == 0f)
+					{
+						return true;
+					}
+
+					float fT0 = Vector2.Dot(oLine2begin - oLine1begin, vDir) / fLen2;
+					float fT1 = Vector2.Dot(oLine2end - oLine1begin, vDir) / fLen2;
+					float fMin = Math.Min(fT0, fT1);
+					float fMax = Math.Max(fT0, fT1);
+
+					if (bPrecise == true)
+					{
+						return (fMax >= 0f && fMin <= 1f);
+					}
+
+					return (fMax > 0f && fMin < 1f);
 				}
 
 				return false;
