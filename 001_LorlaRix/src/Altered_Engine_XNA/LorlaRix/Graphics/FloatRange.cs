@@ -66,6 +66,8 @@ namespace LorlaRix.Graphics
 
         public void Set(float fMin, float fMax)
         {
+            mMin = float.MinValue;
+            mMax = float.MaxValue;
             Min = fMin;
             Max = fMax;
         }
