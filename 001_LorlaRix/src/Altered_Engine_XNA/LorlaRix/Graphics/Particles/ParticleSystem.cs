@@ -210,7 +210,6 @@ namespace LorlaRix.Graphics
         {
             try
             {
-                if (mTexture != null) mTexture.Dispose();
                 mTexture = null;
 
                 string strFilename = mTextureFilename;
