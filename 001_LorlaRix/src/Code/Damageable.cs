@@ -119,8 +119,14 @@ namespace LorlaRix
 
 			mLastDamagingObject = damagingObject;
 
-			//deal damage to player
-			mHealth -= DamageAmount;
+			//deal damage to shields first, then to player health
+			float fShieldDamage = 0.0f;
+			if (mShields > 0.0f)
+			{
+				fShieldDamage = MathHelper.Min(mShields, DamageAmount);
+				mShields -= fShieldDamage;
+			}
+			mHealth -= DamageAmount - fShieldDamage;
 
 			if (mHealth <= 0.0f)
 			{
