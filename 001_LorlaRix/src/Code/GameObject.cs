@@ -219,7 +219,7 @@ namespace LorlaRix
 				}
 				else if (mSpriteTexture != null)
 				{
-					Vector2 v2Size = new Vector2(mSpriteTexture.Width, mSpriteTexture.Height) * 0.5f * ObjectScale;
+					Vector2 v2Size = (m_oSpriteSourceRectangle.HasValue ? new Vector2(m_oSpriteSourceRectangle.Value.Width, m_oSpriteSourceRectangle.Value.Height) : new Vector2(mSpriteTexture.Width, mSpriteTexture.Height)) * 0.5f * ObjectScale;
 					v2Size.X *= m_oSpriteBoundingBoxPercentage.X;
 					v2Size.Y *= m_oSpriteBoundingBoxPercentage.Y;
 
@@ -339,6 +339,7 @@ namespace LorlaRix
 					m_oSpriteBoundingBoxPercentage = value;
 					m_oSpriteBoundingBoxPercentage.X = MathHelper.Clamp( m_oSpriteBoundingBoxPercentage.X, 0.0001f, 1.0f );
 					m_oSpriteBoundingBoxPercentage.Y = MathHelper.Clamp( m_oSpriteBoundingBoxPercentage.Y, 0.0001f, 1.0f );
+					UpdateBoundingSphere();
 				}
 			}
 		}
@@ -832,7 +833,7 @@ namespace LorlaRix
 		/// this section stores variables that are used to concat the
 		/// transformation matrixes
 		/// </summary>
-		protected float mLastScale = 0.1f;
+		protected float mLastScale = float.NaN;
 		protected Vector3 mLastFinalPosition = Vector3.Zero, mLastRotation = Vector3.Zero;
 		protected Matrix mTransformMatrix = Matrix.Identity;
 		protected Matrix mRotationMatrix = Matrix.Identity;
