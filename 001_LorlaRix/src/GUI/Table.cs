@@ -623,7 +623,7 @@ namespace LorlaRix.GUI
                 {
                     FocusControl(m_oRows[m_nVisibleRowStartIndex + nRelativeRow].Cells[nOldColumn].Control);
                 }
-                else
+                else if (m_oRows.Count > 0)
                 {
                     FocusControl(m_oRows[m_oRows.Count - 1].Cells[nOldColumn].Control);
                 }
