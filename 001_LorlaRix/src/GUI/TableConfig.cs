@@ -9,7 +9,7 @@ namespace LorlaRix.GUI
 
         public override ControlConfig Clone()
         {
-            TableConfig oTableConfig = new TableConfig();
+            TableConfig oTableConfig = (TableConfig)this.MemberwiseClone();
 
             return oTableConfig;
         }
