@@ -36,8 +36,8 @@ namespace LorlaRix.GUI
                 this.FillBounds = oTrackBarConfig.FillBounds;
                 this.FillDirection = oTrackBarConfig.FillDirection;
                 this.Increment = oTrackBarConfig.Increment;
-                this.Maximum = oTrackBarConfig.Maximum;
                 this.Minimum = oTrackBarConfig.Minimum;
+                this.Maximum = oTrackBarConfig.Maximum;
                 this.Mode = oTrackBarConfig.Mode;
                 this.PointRotation = oTrackBarConfig.PointRotation;
                 this.PointSize = oTrackBarConfig.PointSize;
@@ -194,7 +194,7 @@ namespace LorlaRix.GUI
                     fillFinalBounds = new Rectangle(this.FillBounds.X + this.FinalBounds.X, this.FillBounds.Y + this.FinalBounds.Y, (int)((float)this.FillBounds.Width * percent), this.FillBounds.Height);
                     break;
                 case TrackBarFillDirection.RightToLeft:
-                    fillFinalBoundsCenter = new Point(this.FillBounds.X + this.FinalBounds.X - (int)((float)this.FillBounds.Width * (1.0f - percent)), this.FillBounds.Y + this.FinalBounds.Y + (this.FillBounds.Height / 2));
+                    fillFinalBoundsCenter = new Point(this.FillBounds.X + this.FinalBounds.X + (int)((float)this.FillBounds.Width * (1.0f - percent)), this.FillBounds.Y + this.FinalBounds.Y + (this.FillBounds.Height / 2));
                     fillFinalBounds = new Rectangle(this.FillBounds.X + this.FinalBounds.X + (int)((float)this.FillBounds.Width * (1.0f-percent)), this.FillBounds.Y + this.FinalBounds.Y, (int)((float)this.FillBounds.Width * percent), this.FillBounds.Height);
                     break;
                 case TrackBarFillDirection.TopToBottom:
@@ -202,7 +202,7 @@ namespace LorlaRix.GUI
                     fillFinalBounds = new Rectangle(this.FillBounds.X + this.FinalBounds.X, this.FillBounds.Y + this.FinalBounds.Y, this.FillBounds.Width, (int)((float)this.FillBounds.Height * percent));
                     break;
                 case TrackBarFillDirection.BottomToTop:
-                    fillFinalBoundsCenter = new Point(this.FillBounds.X + this.FinalBounds.X + (this.FillBounds.Width / 2), this.FillBounds.Y + this.FinalBounds.Y - (int)((float)this.FillBounds.Height * (1.0f - percent)));
+                    fillFinalBoundsCenter = new Point(this.FillBounds.X + this.FinalBounds.X + (this.FillBounds.Width / 2), this.FillBounds.Y + this.FinalBounds.Y + (int)((float)this.FillBounds.Height * (1.0f - percent)));
                     fillFinalBounds = new Rectangle(this.FillBounds.X + this.FinalBounds.X, this.FillBounds.Y + this.FinalBounds.Y + (int)((float)this.FillBounds.Height * (1.0f -percent)), this.FillBounds.Width, (int)((float)this.FillBounds.Height * percent));
                     break;
             }
