@@ -184,7 +184,7 @@ namespace LorlaRix.GUI
                     }
                 }
 
-                if (BackTexture != null && oConfig.BackSourceRectange == new Rectangle(0, 0, BackTexture.Width, BackTexture.Height))
+                if (BackTexture != null && oConfig.BackSourceRectange != Rectangle.Empty && oConfig.BackSourceRectange != new Rectangle(0, 0, BackTexture.Width, BackTexture.Height))
                     BackSourceRectange = oConfig.BackSourceRectange;
             }
             else
@@ -587,8 +587,11 @@ namespace LorlaRix.GUI
             set
             {
                 mAnimatedBackTexture = value;
-                this.BackTexture = mAnimatedBackTexture.CurrentTexture;
-                this.BackSourceRectange = mAnimatedBackTexture.SourceRectangle;
+                if (mAnimatedBackTexture != null)
+                {
+                    this.BackTexture = mAnimatedBackTexture.CurrentTexture;
+                    this.BackSourceRectange = mAnimatedBackTexture.SourceRectangle;
+                }
             }
         }
 
