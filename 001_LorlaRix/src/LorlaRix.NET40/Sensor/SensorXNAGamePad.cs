@@ -85,7 +85,7 @@ namespace LorlaRix.Sensor
             mCurrentState[2] = GamePad.GetState(PlayerIndex.Three);
             mCurrentState[3] = GamePad.GetState(PlayerIndex.Four);
 
-            if( mActiveControllers.Count < 4 )
+            if( mActiveControllers.Count == 0 )
             {
                 mActiveControllers.Add(PlayerIndex.One);
                 mActiveControllers.Add(PlayerIndex.Two);
