@@ -78,7 +78,16 @@ namespace LorlaRix
                 RenderTargetManager.PushRenderTarget(m_oDrawingTarget);
                 m_bDrawingTargetPushed = true;
             }
-            return base.BeginDraw();
+            if (!base.BeginDraw())
+            {
+                if (m_bDrawingTargetPushed)
+                {
+                    m_bDrawingTargetPushed = false;
+                    RenderTargetManager.PopRenderTarget();
+                }
+                return false;
+            }
+            return true;
         }
 
         protected override void EndDraw()
