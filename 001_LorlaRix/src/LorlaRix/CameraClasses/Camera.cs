@@ -206,9 +206,9 @@ namespace LorlaRix
                     ModelMesh mesh = model.Meshes[t];
                     mTestBoundingSphere = BoundingSphere.CreateMerged(mTestBoundingSphere, mesh.BoundingSphere);
                 }
-                mTestBoundingSphere.Center.X = position.X;
-                mTestBoundingSphere.Center.Y = position.Y;
-                mTestBoundingSphere.Center.Z = position.Z;
+                mTestBoundingSphere.Center.X = mTestBoundingSphere.Center.X * scale + position.X;
+                mTestBoundingSphere.Center.Y = mTestBoundingSphere.Center.Y * scale + position.Y;
+                mTestBoundingSphere.Center.Z = mTestBoundingSphere.Center.Z * scale + position.Z;
                 mTestBoundingSphere.Radius *= scale;
 
                 ContainmentType ctResult = mViewFrustum.Contains(mTestBoundingSphere);
