@@ -72,8 +72,11 @@ namespace LorlaRix.GUI
             set
             {
                 mCheckedAnimatedBackTexture = value;
-                CheckedBackTexture = mCheckedAnimatedBackTexture.CurrentTexture;
-                CheckedBackSourceRectange = mCheckedAnimatedBackTexture.SourceRectangle;
+                if (mCheckedAnimatedBackTexture != null)
+                {
+                    CheckedBackTexture = mCheckedAnimatedBackTexture.CurrentTexture;
+                    CheckedBackSourceRectange = mCheckedAnimatedBackTexture.SourceRectangle;
+                }
             }
         }
 
