@@ -375,10 +375,10 @@ namespace LorlaRix.GUI
 						{
 							//New line! This new line was automatically caused by the text wrapping algorithm.
 							// If the current string is longer than the label, break it up anyway.
-							if (szArr[i] != "\n" && Font.MeasureString(szArr[i]).X * TextScale > Bounds.Width)
+							if (szArr[i] != "\n" && Font.MeasureString(szArr[i].Replace("\t", "    ")).X * TextScale > Bounds.Width)
 							{
 								//Erase the previous string altogether.
-								oBuilder.Remove(oBuilder.Length - szArr[i].Length, szArr[i].Length);
+								oBuilder.Remove(oBuilder.Length - szArr[i].Replace("\t", "    ").Length, szArr[i].Replace("\t", "    ").Length);
 
 								//Also remove the trailing space if there's anything left in the line.
 								if (nCurrentLineCount > 0)
@@ -411,7 +411,7 @@ namespace LorlaRix.GUI
 							{
 
 								//Erase the previous string altogether.
-								oBuilder.Remove(oBuilder.Length - szArr[i].Length, szArr[i].Length);
+								oBuilder.Remove(oBuilder.Length - szArr[i].Replace("\t", "    ").Length, szArr[i].Replace("\t", "    ").Length);
 
 								//Also remove the trailing space if there's anything left in the line.
 								if (nCurrentLineCount > 0)
