@@ -320,7 +320,7 @@ namespace Gravity.Game_Objects
 
             if (GravityGame.ms_oFreePlayerTokens.Count > 0)
             {
-                for (int i = 0; i < m_nNumTokens; ++i)
+                for (int i = 0; i < m_nNumTokens && GravityGame.ms_oFreePlayerTokens.Count > 0; ++i)
                 {
                     PlayerToken pToken = GravityGame.ms_oFreePlayerTokens.Dequeue();
 
