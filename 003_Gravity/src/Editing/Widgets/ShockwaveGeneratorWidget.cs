@@ -177,8 +177,6 @@ namespace Gravity.Editing.Widgets
 
 				m_oShockwaves[i] = oShockwave;
 			}
-
-			base.Update( gameTime );
 		}
 
 		public override void Draw()
