@@ -29,6 +29,11 @@ namespace Gravity
         {
 			mMinScale = 1.0f;
 			mMaxScale = 1.0f;
+			mBaseColor = baseColor;
+			mFocusedColor = focusedColor;
+			mLerpToBaseTime = fLerpToBaseTime;
+			mLerpTimer = fLerpToBaseTime;
+			mLerpStartColor = baseColor;
         }
 
 		#endregion
