@@ -93,15 +93,7 @@ namespace Gravity.Editing.Widgets
 
 		public override WidgetParameter Clone()
 		{
-			return new ControllerSlot() 
-			{ 
-				m_Name = m_Name, 
-				m_Connected = m_Connected, 
-				m_MaximumMultiplier = m_MaximumMultiplier, 
-				m_MinimumMultiplier = m_MinimumMultiplier, 
-				m_Multiplier = m_Multiplier,
-				m_LoadTimeControllerIndex = m_LoadTimeControllerIndex
-			};
+			return (WidgetParameter)MemberwiseClone();
 		}
 
 		/// <summary>
