@@ -59,7 +59,7 @@ namespace Gravity
         {
             if (mouseEvent == MouseEvent.MousePressed && mScreenState != ScreenState.Closing)
             {
-                mNextState = GravityGameStateSwitch.Visualizer;
+                mNextState = GravityGameStateSwitch.LoadingContent;
                 Close();
             }
 
