@@ -702,12 +702,6 @@ namespace Gravity.Game_Objects
                 }
             }
 
-            // UPDATE ACTIVE COMETS
-            for (int iIndex = 0; iIndex < ms_oActiveComets.Count; iIndex++)
-            {
-                ms_oActiveComets[iIndex].Update(gameTime);
-            }
-
             // Update/Clear grid
             m_oPointSpriteGrid.Update(gameTime);
 
