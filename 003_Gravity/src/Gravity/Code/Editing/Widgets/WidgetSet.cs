@@ -35,6 +35,9 @@ namespace Gravity.Editing.Widgets
                     m_oWidgets.Add( oWidget );
                 }
             }
+
+            reader.ReadEndElement();
+            reader.ReadEndElement();
         }
 
         public void WriteXml( XmlWriter writer )
