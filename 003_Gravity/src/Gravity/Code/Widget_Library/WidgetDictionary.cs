@@ -54,7 +54,7 @@ namespace Gravity.Editing.Widgets
             m_DictionaryByID.Add(FlareWidget.m_oClassDesc.GetClassID(), FlareWidget.m_oClassDesc);
             
             for (int i = 0; i < (int)WidgetCategory.NumCategories;i++)
-                m_CategoryDictionary.Add( (WidgetCategory)i , new List<IWidgetClassDesc>() );
+                m_CategoryDictionary[ (WidgetCategory)i ] = new List<IWidgetClassDesc>();
 
             foreach (IWidgetClassDesc widget in m_DictionaryByID.Values)
             {
