@@ -129,18 +129,19 @@ namespace Gravity.Editing.Widgets.GameObjects
 
 
                 // Update acceleration
-                if (Math.Abs(fTargetAngle - m_fForwardAngle) <= mc_fThrottleLerpMinAngle)
+                float fAngleDiff = Math.Abs(MathHelper.WrapAngle(fTargetAngle - m_fForwardAngle));
+                if (fAngleDiff <= mc_fThrottleLerpMinAngle)
                 {
                     // Full up accel!
                     m_fThrottlePercentage = 1.0f;
                 }
-                else if (Math.Abs(fTargetAngle - m_fForwardAngle) >= mc_fThrottleLerpMaxAngle)
+                else if (fAngleDiff >= mc_fThrottleLerpMaxAngle)
                 {
                     m_fThrottlePercentage = mc_fMinThrottle;
                 }
                 else // Somewhere in the middle.
                 {
-                    float fLerpT = (Math.Abs(fTargetAngle - m_fForwardAngle) - mc_fThrottleLerpMinAngle) / (mc_fThrottleLerpMaxAngle - mc_fThrottleLerpMinAngle);
+                    float fLerpT = (fAngleDiff - mc_fThrottleLerpMinAngle) / (mc_fThrottleLerpMaxAngle - mc_fThrottleLerpMinAngle);
 
                     m_fTargetThrottle = MathHelper.Lerp(1.0f, mc_fMinThrottle, fLerpT);
                 }
@@ -344,6 +345,14 @@ namespace Gravity.Editing.Widgets.GameObjects
 
             m_oTrailSystem1.FreeAllParticles();
             m_oTrailSystem2.FreeAllParticles();
+
+            switch (m_ePlayerIndex)
+            {
+                case PlayerIndex.One: m_oGravitySource.GravityCategory = Globals.GravCat_Player1Shockwave; break;
+                case PlayerIndex.Two: m_oGravitySource.GravityCategory = Globals.GravCat_Player2Shockwave; break;
+                case PlayerIndex.Three: m_oGravitySource.GravityCategory = Globals.GravCat_Player3Shockwave; break;
+                case PlayerIndex.Four: m_oGravitySource.GravityCategory = Globals.GravCat_Player4Shockwave; break;
+            }
 
             GravitySource.Sources.Add(m_oGravitySource);
         }
