@@ -53,9 +53,12 @@ namespace Gravity
                     SetActiveMenu(ms_oAllPlaylistsMenu);
                     break;
                 case 5: // Free Play
-                    ms_oCurrentPlaylist = (ms_oAllSongsMenu.SourceCollection as SongCollection);
-                    ms_oNowPlayingMenu.SourceCollection = ms_oCurrentPlaylist;
-                    PlayIndex(GameCore.mRandom.Next(ms_oCurrentPlaylist.Count));
+                    if (ms_oAllSongsMenu.SourceCollection is SongCollection)
+                    {
+                        ms_oCurrentPlaylist = (ms_oAllSongsMenu.SourceCollection as SongCollection);
+                        ms_oNowPlayingMenu.SourceCollection = ms_oCurrentPlaylist;
+                        PlayIndex(GameCore.mRandom.Next(ms_oCurrentPlaylist.Count));
+                    }
                     break;
                 case 6: // Dj Selverix Demo
                     PlayDjSelverixDemo();
@@ -1454,7 +1457,7 @@ namespace Gravity
 
         public void NextSong()
         {
-            if (ms_oCurrentPlaylist != null)
+            if (ms_oCurrentPlaylist != null && ms_oCurrentPlaylist.Count > 0)
             {
                 switch (m_ePlayMode)
                 {
