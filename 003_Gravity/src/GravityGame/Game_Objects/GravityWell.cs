@@ -374,6 +374,8 @@ namespace Gravity.Game_Objects
                         m_afCloneRotation[i], base.SpriteOrigin, base.ObjectScale * m_afCloneScaleOffset[i] * 0.5f, base.SpriteEffects, 0f);
                 }
             }
+
+            base.Draw(); // Draw main GravityWell layer
         }
 
         
