@@ -199,19 +199,19 @@ namespace Gravity.Game_Objects
                     if (nYIndex > 0)
                         m_aoPointSpriteCells[nXIndex][nYIndex].AdjacentCells[2] = m_aoPointSpriteCells[nXIndex][nYIndex - 1];
 
-                    if (nXIndex < m_nGridWidth - 2 && nYIndex > 0)
+                    if (nXIndex < m_nGridWidth - 1 && nYIndex > 0)
                         m_aoPointSpriteCells[nXIndex][nYIndex].AdjacentCells[3] = m_aoPointSpriteCells[nXIndex + 1][nYIndex - 1];
 
-                    if (nXIndex < m_nGridWidth - 2)
+                    if (nXIndex < m_nGridWidth - 1)
                         m_aoPointSpriteCells[nXIndex][nYIndex].AdjacentCells[4] = m_aoPointSpriteCells[nXIndex + 1][nYIndex];
 
-                    if (nXIndex < m_nGridWidth - 2 && nYIndex < m_nGridHeight - 2)
+                    if (nXIndex < m_nGridWidth - 1 && nYIndex < m_nGridHeight - 1)
                         m_aoPointSpriteCells[nXIndex][nYIndex].AdjacentCells[5] = m_aoPointSpriteCells[nXIndex + 1][nYIndex + 1];
 
-                    if (nYIndex < m_nGridHeight - 2)
+                    if (nYIndex < m_nGridHeight - 1)
                         m_aoPointSpriteCells[nXIndex][nYIndex].AdjacentCells[6] = m_aoPointSpriteCells[nXIndex][nYIndex + 1];
 
-                    if (nXIndex > 0 && nYIndex < m_nGridHeight - 2)
+                    if (nXIndex > 0 && nYIndex < m_nGridHeight - 1)
                         m_aoPointSpriteCells[nXIndex][nYIndex].AdjacentCells[7] = m_aoPointSpriteCells[nXIndex - 1][nYIndex + 1];
                 }
             }
@@ -476,6 +476,16 @@ namespace Gravity.Game_Objects
         //////////////////////////
         #region UpdateOrphanSprites
 
+        [ThreadStatic]
+        private static Random ms_oThreadRandom;
+
+        private static float NextThreadRandomFloat()
+        {
+            if (ms_oThreadRandom == null)
+                ms_oThreadRandom = new Random(Environment.TickCount ^ Thread.CurrentThread.ManagedThreadId);
+            return (float)ms_oThreadRandom.NextDouble();
+        }
+
         public int UpdateOrphanSprites(GameTime gameTime, int nStartIndex, int nEndIndex)
         {
             int nNumOrphansRemoved = 0;
@@ -522,13 +532,13 @@ namespace Gravity.Game_Objects
                         else if (Globals.FadeSpritesBackToDefaultColor == true && SpriteData[i].m_bDefaultColorApplied == false)
                         {
                             SpriteData[i].m_bDefaultColorApplied = true;
-                            SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, (float)GameCore.mRandom.NextDouble());
+                            SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, NextThreadRandomFloat());
                         }
                     }
                     else if (Globals.FadeSpritesBackToDefaultColor == true && SpriteData[i].m_bDefaultColorApplied == false)
                     {
                         SpriteData[i].m_bDefaultColorApplied = true;
-                        SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, (float)GameCore.mRandom.NextDouble());
+                        SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, NextThreadRandomFloat());
                     }
 
                     if (bRemoveSprite == false)
