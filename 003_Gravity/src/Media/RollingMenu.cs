@@ -175,6 +175,15 @@ namespace Gravity
             {
                 m_oSourceCollection = value;
 
+                m_oSongCollection = null;
+                m_oArtistCollection = null;
+                m_oGenreCollection = null;
+                m_oPlaylistCollection = null;
+                m_oAlbumCollection = null;
+                m_oArtist = null;
+                m_oNetworkSessionCollection = null;
+                m_oVisList = null;
+
                 if (m_oSourceCollection != null)
                 {
                     this.ClearEntries();
