@@ -698,9 +698,6 @@ namespace Gravity.Visualization.Visualizers
             {
                 if (stream != null)
                     stream.Close();
-                if (ms_oCurrentContainer != null)
-                    if (System.IO.File.Exists(System.IO.Path.Combine(ms_oCurrentContainer.Path, filename)))
-                        System.IO.File.Delete(System.IO.Path.Combine(ms_oCurrentContainer.Path, filename));
 
                 if (ms_bLeaveDeviceOpen == false)
                 {
