@@ -207,6 +207,17 @@ namespace IrisFreestyle.Tests
                 nMass -= Math.Max(nMass / 3, 5);
                 Assert.Equal(nMass, oPlayer.m_nNumTokens);
 
+                // A launched comet flies at its own speed: one move a frame
+                Comet oFlying = GravityGame.ms_oFreeComets.Dequeue();
+                oFlying.Launch(UtilityFunctions.Vec3ToVec2(oPlayer.mPosition));
+                GravityGame.ms_oActiveComets.Add(oFlying);
+                Vector3 v3Start = oFlying.mPosition;
+                float fStep = oFlying.mVelocity.Length() * mc_fFrame;
+                StepFrame();
+                Assert.InRange((oFlying.mPosition - v3Start).Length(), 0.9f * fStep, 1.1f * fStep);
+                oFlying.bIsAlive = false;
+                StepFrame();
+
                 // A comet takes 3 and resets the multiplier
                 oPlayer.m_nCurrentMultiplier = 2;
                 HitByComet(oPlayer);

@@ -215,7 +215,47 @@ namespace IrisFreestyle.Tests
             // left so: the library loaded, "Silence" playing in its artist's songs
         }
 
+        [Fact]
+        public void PlayAll_BeforeTheLibraryLoads_OrOfAnEmptyPlaylistWhenTheSongEnds_LeavesTheMusicGoing()
+        {
+            Assert.True(m_oFixture.MainMenuShown);
+            string szEmpty = Path.Combine(m_oFixture.MusicFolder, "Empty.m3u");
+            object oAllSongs = VisualizerScreen.ms_oAllSongsMenu.SourceCollection;
+            try
+            {
+                // All Media's "Play All Songs" with no library loaded: the soundtrack plays on
+                Visualizer.PlayDjSelverixDemo();
+                VisualizerScreen.ms_oAllSongsMenu.SourceCollection = null;
+                MenuItemActivated("m_oMediaMenu_MenuItemActivated", 5, null);
+                m_oFixture.RunFor(0.5);
+                Assert.Contains(PlayingSong(), ms_aszSoundtrack);
+                VisualizerScreen.ms_oAllSongsMenu.SourceCollection = oAllSongs;
+
+                // Play All of an empty playlist, and the library's song that was playing ends: the player moves on
+                File.WriteAllText(szEmpty, "");
+                LoadLibrary();
+                Visualizer.NextSong();
+                m_oFixture.RunFor(0.5);
+                Assert.NotNull(PlayingSong());
+                MenuItemActivated("m_oAllPlaylistsMenu_MenuItemActivatedSecondary", 0, VisualizerScreen.ms_oMediaLibrary.Playlists[0]);
+                ms_oMediaPlayerType.GetMethod("Stop").Invoke(null, null);
+                m_oFixture.RunFor(1.0);
+                Assert.True(m_oFixture.MainMenuShown);
+            }
+            finally
+            {
+                File.Delete(szEmpty);
+                LoadLibrary();
+            }
+            // left so: the library loaded and shuffling
+        }
+
         #region Helpers
+
+        private void MenuItemActivated(string szHandler, int nIndex, object oTag)
+        {
+            typeof(VisualizerScreen).GetMethod(szHandler, mc_ePrivate).Invoke(Visualizer, new object[] { nIndex, oTag });
+        }
 
         private void CopyMusic()
         {

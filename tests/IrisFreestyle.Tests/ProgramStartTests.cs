@@ -1,6 +1,7 @@
 using System.IO;
 using Gravity;
 using LorlaRix;
+using LorlaRix.Sensor;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -25,6 +26,11 @@ namespace IrisFreestyle.Tests
             Assert.NotNull(Globals.mGameConfig);
             Assert.NotNull(GravityCore.ms_oMainStorageDevice);
             Assert.Equal("Tester", m_oFixture.Core.m_oSignedInGamers[0].Gamertag);
+
+            // A click on the splash screen goes on to the content loading, as a key or the timeout does
+            SplashScreen oSplash = new SplashScreen(m_oFixture.Program);
+            oSplash.ProcessMouse(MouseEvent.MousePressed, MouseButtons.LeftMouseButton);
+            Assert.True(oSplash.mNextState == GravityGameStateSwitch.LoadingContent);
         }
 
         [Fact]
