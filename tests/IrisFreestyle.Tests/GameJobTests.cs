@@ -15,7 +15,7 @@ using Xunit;
 
 namespace IrisFreestyle.Tests
 {
-    // The job "play a game of G!" (J4, J6, J7): driven by keys from the main menu to the results, the high scores and the
+    // The job "play a game of G!": driven by keys from the main menu to the results, the high scores and the
     // saved config; and the rules a game rests on, stepped frame by frame through GravityGame while the main menu stays up.
     [Collection("Program")]
     public class GameJobTests

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace IrisFreestyle.Tests
 {
-    // The music jobs: the visualizer moves with the song (J1), choosing the music source (J2) and browsing the library (J3),
+    // The music jobs: the visualizer moves with the song, choosing the music source and browsing the library,
     // with the music folder of the fixture holding Music/tone.ogg ("Tone" by "Alpha Artist" on "Alpha Album", a 440 Hz tone)
     // and Music/silence.ogg ("Silence" by "Beta Artist" on "Beta Album").
     // The player types of the media stand-in share their names with MonoGame's, so they are reached by reflection here.

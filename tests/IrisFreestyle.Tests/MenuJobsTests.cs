@@ -133,7 +133,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J10 How to Play
+        #region How to Play
 
         [Fact]
         public void HowToPlay_ThreePagesForwardAndBack_AndTheFirstNewGameOffersIt()
@@ -171,7 +171,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J9 Options
+        #region Options
 
         [Fact]
         public void Options_InvertColorsAndMusicVolume_ReachTheScreenAndPlayer_AndAreKeptInTheConfig()
@@ -230,7 +230,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J6 High Scores
+        #region High Scores
 
         [Fact]
         public void HighScores_PageUpDownCycleTheFourTables_EmptyRowsSayNoHighScoreSet()
@@ -285,7 +285,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J8 Accomplishments
+        #region Accomplishments
 
         [Fact]
         public void Accomplishments_ShowTheSignedInGamersLevels_AndAreKeptInTheConfig()
@@ -323,7 +323,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J11 Credits, J12 Tell your Friends
+        #region Credits, Tell your Friends
 
         [Fact]
         public void Credits_OpenAndCloseWithEnterOrBackspace()
@@ -349,7 +349,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J13 Purchase
+        #region Purchase
 
         [Fact]
         public void Purchase_InTrial_MenuAndEpicOfferTheMarketplace_WhichBuysNothing()
@@ -443,7 +443,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J15 Storage
+        #region Storage
 
         [Fact]
         public void Storage_DecliningPlaysWithoutSaving_ChoosingTheDeviceLoadsTheConfig()
@@ -495,7 +495,7 @@ namespace IrisFreestyle.Tests
 
         #endregion
 
-        #region J14 Quit, J5 Pause
+        #region Quit, Pause
 
         [Fact]
         public void Quit_WithoutAGame_ExitsTheProgramAtOnce()
