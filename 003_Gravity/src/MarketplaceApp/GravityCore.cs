@@ -142,7 +142,7 @@ namespace Gravity
       {
         Version currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
         //load from file
-        Globals.mGameConfig = GameConfig.LoadFromFile(ms_oMainStorageDevice, "Gravity", "GravityConfig.dat");
+        Globals.mGameConfig = GameConfig.LoadFromFile(ms_oMainStorageDevice, "Gravity", Settings.GameConfigFile);
         if(Globals.mGameConfig == null)
         {
           //this is the first time the game has run, setup a default config
@@ -199,7 +199,7 @@ namespace Gravity
       Content.RootDirectory = "Content";
 
       //set up the main display resolution
-      GameCore.Initialize(new GraphicsDeviceManager(this), Content, 1280, 720);
+      GameCore.Initialize(new GraphicsDeviceManager(this), Content, Settings.StartDrawingWidth, Settings.StartDrawingHeight);
       IsFixedTimeStep = false;
       GameCore.mGraphics.PreferMultiSampling = true;
       GameCore.mGraphics.SynchronizeWithVerticalRetrace = true;
@@ -283,7 +283,7 @@ namespace Gravity
       {
         if (ms_oMainStorageDevice != null && ms_oMainStorageDevice.IsConnected)
         {
-          Globals.mGameConfig.SaveToFile(ms_oMainStorageDevice, "Gravity", "GravityConfig.dat");
+          Globals.mGameConfig.SaveToFile(ms_oMainStorageDevice, "Gravity", Settings.GameConfigFile);
         }
         else
         {
