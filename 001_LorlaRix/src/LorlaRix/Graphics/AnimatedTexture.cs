@@ -69,23 +69,23 @@ namespace LorlaRix.Graphics
             }
         }
         /// <summary>
-        /// returns true if animation looped
+        /// returns true if the animation moved on to another frame
         /// </summary>
         /// <param name="gameTime"></param>
         /// <returns></returns>
         public bool Update(GameTime gameTime)
         {
-            bool bDidLoop = false;
+            bool bFrameChanged = false;
             mTimeSinceLastChange += (float)gameTime.ElapsedGameTime.TotalSeconds;
             while (mTimeSinceLastChange > mFrameDelay)
             {
                 mTimeSinceLastChange -= mFrameDelay;
                 mCurrentIndex++;
-                bDidLoop = true;
+                bFrameChanged = true;
                 if ((mTextures!=null && mCurrentIndex>=mTextures.Count) || (mSpriteSheet!=null && mCurrentIndex>=mSpriteSheet.NumSprites))
                     mCurrentIndex = 0;
             }
-            return bDidLoop;
+            return bFrameChanged;
         }
     }
 }
