@@ -146,8 +146,8 @@ namespace LorlaRix.GUI
             oReturn.FillTextureFile = this.FillTextureFile;
             oReturn.DrawBackgroundLast = this.DrawBackgroundLast;
             oReturn.Increment = this.Increment;
-            oReturn.Maximum = this.Maximum;
             oReturn.Minimum = this.Minimum;
+            oReturn.Maximum = this.Maximum;
             oReturn.Mode = this.Mode;
             oReturn.PointRotation = this.PointRotation;
             oReturn.PointSize = this.PointSize;
