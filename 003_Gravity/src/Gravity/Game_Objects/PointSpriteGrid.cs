@@ -476,16 +476,6 @@ namespace Gravity.Game_Objects
         //////////////////////////
         #region UpdateOrphanSprites
 
-        [ThreadStatic]
-        private static Random ms_oThreadRandom;
-
-        private static float NextThreadRandomFloat()
-        {
-            if (ms_oThreadRandom == null)
-                ms_oThreadRandom = new Random(Environment.TickCount ^ Thread.CurrentThread.ManagedThreadId);
-            return (float)ms_oThreadRandom.NextDouble();
-        }
-
         public int UpdateOrphanSprites(GameTime gameTime, int nStartIndex, int nEndIndex)
         {
             int nNumOrphansRemoved = 0;
@@ -532,13 +522,13 @@ namespace Gravity.Game_Objects
                         else if (Globals.FadeSpritesBackToDefaultColor == true && SpriteData[i].m_bDefaultColorApplied == false)
                         {
                             SpriteData[i].m_bDefaultColorApplied = true;
-                            SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, NextThreadRandomFloat());
+                            SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, (float)Random.Shared.NextDouble());
                         }
                     }
                     else if (Globals.FadeSpritesBackToDefaultColor == true && SpriteData[i].m_bDefaultColorApplied == false)
                     {
                         SpriteData[i].m_bDefaultColorApplied = true;
-                        SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, NextThreadRandomFloat());
+                        SpriteData[i].m_oTargetColor = Color.Lerp(Globals.mMinPointSpriteColor, Globals.mMaxPointSpriteColor, (float)Random.Shared.NextDouble());
                     }
 
                     if (bRemoveSprite == false)
