@@ -1,13 +1,26 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using LorlaRix;
 using LorlaRix.GUI;
+using LorlaRix.Sensor;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace IrisFreestyle.Tests
 {
-    // The GUI rules the menus rest on: table sorting, track bar limits, focus moving between adjacent controls.
+    // The GUI rules the menus rest on: table sorting, track bar limits and clicks, focus moving between adjacent controls,
+    // the mouse cursor (with the program's sensors).
+    [Collection("Program")]
     public class GuiTests
     {
+        private static void PlaceMouse(int x, int y)
+        {
+            typeof(SensorXNAMouse).GetField("mMouseX", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, x);
+            typeof(SensorXNAMouse).GetField("mMouseY", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, y);
+        }
+
         [Fact]
         public void Table_HeaderClickSortsAscendingThenDescending()
         {
@@ -38,6 +51,62 @@ namespace IrisFreestyle.Tests
 
             oTrackBar.Maximum = -5.0f;
             Assert.Equal(0.0f, oTrackBar.Maximum);
+        }
+
+        [Fact]
+        public void TrackBar_AClickSetsTheValueAlongItsFillDirection()
+        {
+            Frame oFrame = new Frame(0, 0, 400, 400);
+            TrackBar oTrackBar = new TrackBar(100, 100, 200, 100, oFrame);
+            oTrackBar.Maximum = 10.0f;
+            Assert.True(oFrame.FocusControl(oTrackBar));
+            Screen oScreen = SensorXNAMouse.CurrentScreen;
+            SensorXNAMouse.CurrentScreen = null;
+            try
+            {
+                // A quarter of the way across, three quarters of the way down
+                PlaceMouse(150, 175);
+                foreach ((TrackBarFillDirection eDirection, float fValue) in new[] { (TrackBarFillDirection.LeftToRight, 2.5f),
+                    (TrackBarFillDirection.RightToLeft, 7.5f), (TrackBarFillDirection.TopToBottom, 7.5f), (TrackBarFillDirection.BottomToTop, 2.5f) })
+                {
+                    oTrackBar.FillDirection = eDirection;
+                    oTrackBar.ProcessMouse(MouseEvent.MousePressed, MouseButtons.LeftMouseButton);
+                    Assert.Equal(fValue, oTrackBar.Value, 3);
+                }
+
+                PlaceMouse(150, 350);
+                oTrackBar.ProcessMouse(MouseEvent.MouseDragged, MouseButtons.LeftMouseButton);
+                Assert.Equal(0.0f, oTrackBar.Value);
+            }
+            finally
+            {
+                SensorXNAMouse.CurrentScreen = oScreen;
+            }
+        }
+
+        [Fact]
+        public void GamePadCursor_MovesWithTheThumbstick_AndTheLastPositionIsWhereItWas()
+        {
+            Screen oScreen = SensorXNAMouse.CurrentScreen;
+            SensorXNAMouse.CurrentScreen = null;
+            SensorXNAMouse.UseGamePadCursor = true;
+            try
+            {
+                PlaceMouse(100, 100);
+                SensorXNAGamePad.CurrentState[0] = new GamePadState(new GamePadThumbSticks(new Vector2(1.0f, -1.0f), Vector2.Zero),
+                    new GamePadTriggers(), new GamePadButtons(), new GamePadDPad());
+                SensorXNAMouse.Update(0.016f);
+
+                int nStep = (int)SensorXNAMouse.GamePadCursorSpeed;
+                Assert.Equal(new Point(100 + nStep, 100 + nStep), new Point(SensorXNAMouse.MouseXPosition, SensorXNAMouse.MouseYPosition));
+                Assert.Equal(new Point(100, 100), new Point(SensorXNAMouse.LastMouseXPosition, SensorXNAMouse.LastMouseYPosition));
+            }
+            finally
+            {
+                SensorXNAMouse.UseGamePadCursor = false;
+                SensorXNAGamePad.CurrentState[0] = new GamePadState();
+                SensorXNAMouse.CurrentScreen = oScreen;
+            }
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System.IO;
 using Gravity;
 using LorlaRix;
+using LorlaRix.Graphics;
 using LorlaRix.Sensor;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -38,6 +40,25 @@ namespace IrisFreestyle.Tests
         {
             Assert.True(m_oFixture.RunUntil(() => NetworkManager.ms_oNetworkingThread != null, 20));
             Assert.True(NetworkManager.ms_oNetworkingThread.IsAlive);
+        }
+
+        [Fact]
+        public void ShockwavePostProcess_TheColourSetWhileLookingInTheViewDirectionIsDrawnOnceThatStops()
+        {
+            ShockwavePostProcess oShockwavePP = m_oFixture.Core.mVisualizerScreen.m_oShockwavePP;
+            try
+            {
+                oShockwavePP.ViewDirection = true;
+                oShockwavePP.WaveColor = Color.Red;
+                oShockwavePP.ViewDirection = false;
+                Assert.Equal("ShockwaveColored", oShockwavePP.Effect.CurrentTechnique.Name);
+                Assert.Equal(Color.Red.ToVector4(), oShockwavePP.Effect.Parameters["WaveColor"].GetValueVector4());
+            }
+            finally
+            {
+                oShockwavePP.ViewDirection = false;
+                oShockwavePP.WaveColor = Color.White;
+            }
         }
     }
 }

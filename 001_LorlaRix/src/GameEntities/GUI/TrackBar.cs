@@ -255,18 +255,24 @@ namespace LorlaRix.GUI
             if (mouseEvent == MouseEvent.MouseDragged || mouseEvent == MouseEvent.MousePressed)
             {
                 if (mouseButton == MouseButtons.LeftMouseButton && this.IsFocused)
-                {// the user has clicked somewhere on the tracker
-                    if (SensorXNAMouse.MouseXPosition < this.FinalBounds.Left)
+                {// the user has clicked somewhere on the tracker, read along its fill direction
+                    bool bVertical = m_eFillDirection == TrackBarFillDirection.TopToBottom || m_eFillDirection == TrackBarFillDirection.BottomToTop;
+                    float percent = bVertical ? (float)(SensorXNAMouse.MouseYPosition - this.FinalBounds.Top) / (float)this.FinalBounds.Height
+                        : (float)(SensorXNAMouse.MouseXPosition - this.FinalBounds.Left) / (float)this.FinalBounds.Width;
+                    if (m_eFillDirection == TrackBarFillDirection.RightToLeft || m_eFillDirection == TrackBarFillDirection.BottomToTop)
+                    {
+                        percent = 1.0f - percent;
+                    }
+                    if (percent < 0.0f)
                     {
                         this.Value = this.Minimum;
                     }
-                    else if (SensorXNAMouse.MouseXPosition > this.FinalBounds.Right)
+                    else if (percent > 1.0f)
                     {
                         this.Value = this.Maximum;
                     }
                     else
                     {
-                        float percent = (float)(SensorXNAMouse.MouseXPosition - this.FinalBounds.Left) / (float)this.FinalBounds.Width;
                         this.Value = this.Minimum + (this.Maximum - this.Minimum) * percent;
                     }
                 }

@@ -125,10 +125,10 @@ namespace LorlaRix.Graphics
                         {
                             mEffect.CurrentTechnique = mEffect.Techniques["ShockwaveColored"];
                         }
-                        m_oWaveColorParam?.SetValue(value.ToVector4());
                     }
                 }
                 m_oWaveColor = value;
+                m_oWaveColorParam?.SetValue(value.ToVector4());
             }
         }
 

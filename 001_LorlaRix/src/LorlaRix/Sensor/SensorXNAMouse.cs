@@ -419,10 +419,10 @@ namespace LorlaRix.Sensor
                     SensorXNAGamePad.GetCurrentGamePadState(PlayerIndex.One).ThumbSticks.Right;
                 
 
-                mMouseX += (int)(GamePadCursorSpeed * gamePadDirectionVector.X);
-                mMouseY -= (int)(GamePadCursorSpeed * gamePadDirectionVector.Y);
                 mLastMouseX = mMouseX;
                 mLastMouseY = mMouseY;
+                mMouseX += (int)(GamePadCursorSpeed * gamePadDirectionVector.X);
+                mMouseY -= (int)(GamePadCursorSpeed * gamePadDirectionVector.Y);
 
                 mLastCursorWorldPosition = mCursorWorldPosition;
                 if (GameCore.mCamera != null)
